@@ -1,0 +1,13 @@
+using System;
+
+namespace A
+{
+    class AssemblyInfoAttribute : Attribute
+    {
+        public AssemblyInfoAttribute(string str)
+        {
+
+        }
+
+    }
+}

@@ -1,0 +1,380 @@
+using System;
+using System.Diagnostics;
+using System.Text;
+using System.ComponentModel;
+using ZALRELIN.Device;
+using System.Threading;
+using System.IO;
+
+namespace ZALRELIN.Common
+{
+    public delegate void AsyncExecuteCompletedEventHandler(object sender, AsyncExecuteCompletedEventArgs e);
+
+    public class AsyncExecuteProcessTask : BaseAsyncTask
+    {
+        StringBuilder outputResult;
+        StringBuilder errorOutput;
+        Process process;
+        string processName;
+        bool isExited;
+        bool completedOnProcessExited;
+
+        AsyncExecuteCompletedEventHandler execCompleted;
+        AsyncExecuteCompletedEventHandler newOutputLine;
+
+        /// <summary>
+        /// No plain sync handler; only the output-carrying completion callback is used.
+        /// </summary>
+        public AsyncExecuteProcessTask(AsyncExecuteCompletedEventHandler completed, object userState)
+            : this(completed, null, userState)
+        {
+
+        }
+
+        public AsyncExecuteProcessTask(AsyncExecuteCompletedEventHandler execCompleted, SyncCompletedHandler completed, object userState)
+            : base(completed, userState)
+        {
+            this.execCompleted = execCompleted;
+            outputResult = new StringBuilder();
+            errorOutput = new StringBuilder();
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            CloseProcess(true);
+            base.Dispose(disposing);
+        }
+
+        /// <summary>
+        /// With kill true the process is terminated first when not yet seen as exited, then its
+        /// handle is released.
+        /// </summary>
+        protected void CloseProcess(bool kill)
+        {
+            Process p = this.process;
+            if (null != p)
+            {
+                if (kill)
+                {
+                    KillProcess();
+                }
+
+                p.Close();
+            }
+        }
+
+        private void KillProcess()
+        {
+            Process p = this.process;
+            if (null != p)
+            {
+                if (!isExited)
+                {
+                    try
+                    {
+                        p.Kill();
+                    }
+                    catch (InvalidOperationException) { }
+                    catch (Exception ex)
+                    {
+                        Trace.WriteLine(string.Format("Kill Process {0} Error:", processName) + ex.Message);
+                    }
+                }
+            }
+        }
+        public override void Cancel()
+        {
+            base.Cancel();
+            KillProcess();
+        }
+        /// <summary>
+        /// 启动进程
+        /// </summary>
+        /// <param name="cmd"></param>
+        public void Start(bool synchronous, String cmd)
+        {
+            Start(synchronous, new ProcessStartInfo(cmd));
+        }
+
+        public void Start(bool synchronous, ProcessStartInfo startInfo)
+        {
+            this.synchronous = synchronous;
+            if (synchronous)
+            {
+                Execute(startInfo);
+            }
+            else
+            {
+                ThreadPool.QueueUserWorkItem(new WaitCallback(Execute), startInfo);
+            }
+        }
+
+        private void Execute(object workUserState)
+        {
+            OnExecute((ProcessStartInfo)workUserState);
+        }
+
+        protected virtual void OnExecute(ProcessStartInfo startInfo)
+        {
+            OnProgress(0);
+            Exception exception = null;
+            try
+            {
+                // These four settings are required for redirection: UseShellExecute must be false,
+                // or Start throws when output is redirected.
+                startInfo.CreateNoWindow = true;
+                startInfo.UseShellExecute = false;
+                startInfo.RedirectStandardOutput = true;
+                startInfo.RedirectStandardError = true;
+
+                process = new Process();
+                process.StartInfo = startInfo;
+                // Without EnableRaisingEvents the Exited handler never fires and completion would
+                // rely on the polling loop alone.
+                process.EnableRaisingEvents = true;
+
+                process.Exited += new EventHandler(OnProcessExited);
+
+                process.OutputDataReceived += new DataReceivedEventHandler(process_OutputDataReceived);
+                process.ErrorDataReceived += new DataReceivedEventHandler(process_ErrorDataReceived);
+                if (process.Start())
+                {
+                    processName = Path.GetFileName(startInfo.FileName);
+                    if (!Synchronous)
+                    {
+                        // Async reading is only started in asynchronous mode; the synchronous path
+                        // reads StandardOutput with ReadToEnd, and mixing the two modes on one
+                        // stream throws.
+                        process.BeginOutputReadLine();
+                        process.BeginErrorReadLine();
+                        OnExecuted();
+                        // Polls in 100 ms steps so a cancel or an earlier completion ends the wait
+                        // without the process having to exit first.
+                        while (!IsCompleted && !IsCancelled && !isExited)
+                        {
+                            // WaitForExit(int) may return before the asynchronous readers have
+                            // drained the pipes, so late lines can still arrive after this loop
+                            // ends.
+                            isExited = process.WaitForExit(100);
+                        }
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                exception = ex;
+                Trace.WriteLine(ex);
+            }
+            // In synchronous mode nothing completes here; the caller must call WaitDone, which
+            // reads the redirected streams itself.
+            if (!Synchronous)
+            {
+                try
+                {
+                    OnProgress(100);
+                    OnCompleted(exception);
+                }
+                catch (Exception ex)
+                {
+                    Trace.WriteLine(ex.Message);
+                }
+            }
+        }
+
+        protected virtual void OnExecuted()
+        { }
+
+        public bool WaitProcessExit(int millisecondsTimeout)
+        {
+            if (!isExited && null != process)
+            {
+                isExited = process.WaitForExit(millisecondsTimeout);
+            }
+
+            return isExited;
+        }
+
+        public override bool WaitDone(int millisecondsTimeout)
+        {
+            if (Synchronous)
+            {
+                int now = Environment.TickCount;
+
+                do
+                {
+                    // Throws NullReferenceException if Start has not created the process yet.
+                    isExited = process.WaitForExit(100);
+                    if (IsCompleted || isExited || IsCancelled)
+                    {
+                        break;
+                    }
+                } while (millisecondsTimeout < 0 || Environment.TickCount - now < millisecondsTimeout);
+
+                if (isExited)
+                {
+                    // Stdout is read fully before stderr, so a child that fills the stderr pipe
+                    // while stdout is still open can block; here the process has already exited.
+                    outputResult.Append(process.StandardOutput.ReadToEnd());
+
+                    string ret = process.StandardError.ReadToEnd();
+                    errorOutput.Append(ret);
+
+                    // Error text is appended after all standard output, so the combined result
+                    // keeps stdout and stderr as separate blocks rather than interleaved.
+                    outputResult.Append(ret);
+                }
+
+                return isExited;
+            }
+
+            return base.WaitDone(millisecondsTimeout);
+        }
+
+        /// <summary>
+        /// 在进程输出结果。
+        /// </summary>
+        /// <param name="millisecondsTimeout"></param>
+        /// <returns>false==超时 true==输出结果成功</returns>
+        public bool WaitResult(int millisecondsTimeout)
+        {
+            // Returns as soon as any output exists, not when the process ends; a non-negative
+            // timeout bounds the wait.
+            if (outputResult.Length == 0)
+            {
+                int now = Environment.TickCount;
+
+                do
+                {
+                    isExited = process.WaitForExit(100);
+                    if (IsCancelled)
+                    {
+                        break;
+                    }
+
+                    if (millisecondsTimeout >= 0)
+                    {
+                        if (Environment.TickCount - now >= millisecondsTimeout)
+                        {
+                            break;
+                        }
+                    }
+                } while (outputResult.Length == 0);
+            }
+
+            return outputResult.Length > 0;
+        }
+
+        /// <summary>
+        /// Runs on a thread-pool thread and can race the polling loop, so DoComplete may be reached
+        /// twice for one run.
+        /// </summary>
+        private void OnProcessExited(object sender, EventArgs e)
+        {
+            isExited = true;
+            OnCompleted(null);
+        }
+
+        void process_ErrorDataReceived(object sender, DataReceivedEventArgs e)
+        {
+            // A null Data marks end of stream; empty lines are dropped as well.
+            if (!string.IsNullOrEmpty(e.Data))
+            {
+                outputResult.AppendLine(e.Data);
+                // Unlike outputResult, error lines are joined with no separator.
+                errorOutput.Append(e.Data);
+                OnNewOutputLine(e.Data);
+            }
+        }
+
+        void process_OutputDataReceived(object sender, DataReceivedEventArgs e)
+        {
+            if (!string.IsNullOrEmpty(e.Data))
+            {
+                outputResult.AppendLine(e.Data);
+                OnNewOutputLine(e.Data);
+            }
+        }
+
+        private void OnNewOutputLine(String line)
+        {
+            AsyncExecuteCompletedEventHandler handler = newOutputLine;
+            var ev = new AsyncExecuteCompletedEventArgs(null, false, AsyncState, line);
+
+            if (null != handler)
+            {
+                handler(this, ev);
+            }
+        }
+        private void OnCompleted(Exception ex)
+        {
+            DoComplete(null == ex, ex);
+        }
+
+        protected override void OnCompleted(SyncCompletedEventArgs e)
+        {
+            // ErrorText is only set when stderr produced text, so an earlier value stays
+            // otherwise.
+            if (errorOutput.Length > 0)
+            {
+                ErrorText = errorOutput.ToString();
+            }
+
+            // Built before base.OnCompleted so handlers see the final output; reading Result on it
+            // rethrows Error when set.
+            AsyncExecuteCompletedEventArgs result = new AsyncExecuteCompletedEventArgs(Error, IsCancelled, AsyncState, ResultStr);
+
+            AsyncExecuteCompletedEventHandler handler = execCompleted;
+            if (null != handler)
+            {
+                handler(this, result);
+            }
+
+            base.OnCompleted(e);
+        }
+
+        public override object Result
+        {
+            get { return ResultStr; }
+        }
+
+        public bool CompletedOnProcessExited
+        {
+            get { return completedOnProcessExited; }
+            protected set { completedOnProcessExited = value; }
+        }
+
+        public string ResultStr
+        {
+            get { return outputResult.ToString(); }
+        }
+
+        public event AsyncExecuteCompletedEventHandler NewOutputLine
+        {
+            add { newOutputLine += value; }
+            remove { newOutputLine -= value; }
+        }
+    }
+
+
+    public class AsyncExecuteCompletedEventArgs : AsyncCompletedEventArgs
+    {
+        private string result;
+
+        public AsyncExecuteCompletedEventArgs(Exception error, bool cancelled, object userState, string result)
+            : base(error, cancelled, userState)
+        {
+            this.result = result;
+        }
+
+        public string Result
+        {
+            get
+            {
+                // Throws the stored error, or InvalidOperationException if cancelled, instead of
+                // returning text.
+                RaiseExceptionIfNecessary();
+                return result;
+            }
+        }
+    }
+}
