@@ -55,10 +55,8 @@ namespace Syromex.WSDATA
             WSDataObject objNode = new WSDataObject();
             objNode.doc = doc;
             objNode.nodeRoot = doc.CreateElement(nodeName);
-            // InnerText is escaped again by XmlDocument when written out, so a value already run
-            // through replaceSpecialChar appears doubly escaped, e.g. "&" is serialized as
-            // "&amp;amp;".
-            objNode.nodeRoot.InnerText = WsXMLHandler.replaceSpecialChar(nodeValue);
+            // InnerText is escaped by XmlDocument when written out, so the value goes in as it is.
+            objNode.nodeRoot.InnerText = nodeValue;
 
             XmlNode xmlnodeNew = (XmlNode)(nodeRoot.AppendChild(objNode.nodeRoot));
 
@@ -164,7 +162,7 @@ namespace Syromex.WSDATA
             WSDataObject objNode = new WSDataObject();
             objNode.doc = doc;
             objNode.nodeRoot = doc.CreateElement(nodeName);
-            objNode.nodeRoot.InnerText = WsXMLHandler.replaceSpecialChar(nodeValue);
+            objNode.nodeRoot.InnerText = nodeValue;
             XmlNode xmlnodeNew = (XmlNode)(nodeRoot.AppendChild(objNode.nodeRoot));
 
             return objNode;

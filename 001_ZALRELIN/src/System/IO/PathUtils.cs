@@ -284,9 +284,9 @@ namespace System.IO
 
             // The GUID makes the name unique without probing the directory; the prefix goes in
             // front unchanged.
-            tempFileName = prefix + Guid.NewGuid().ToString();
+            tempFileName = prefix + Guid.NewGuid().ToString() + ".";
             // ChangeExtension accepts the extension with or without a leading dot; null removes
-            // it.
+            // it. It replaces only the trailing dot, so a '.' in the prefix keeps the GUID.
             tempFileName = Path.ChangeExtension(tempFileName, extension);
             tempFileName = Path.Combine(directory, tempFileName);
             FileInfo fileInfo = new FileInfo(tempFileName);

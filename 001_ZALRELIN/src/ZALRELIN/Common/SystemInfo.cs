@@ -3,7 +3,6 @@ using System.Security.Permissions;
 
 using System.Diagnostics.CodeAnalysis;
 using System.Management;
-using MobileDevice;
 
 using Microsoft.Win32.SafeHandles;
 using Microsoft.Win32;

@@ -2,7 +2,7 @@ using P = System.IO.Path;
 using F = System.IO.File;
 using D = System.IO.Directory;
 using S = System.String;
-using Zip = DORLAVIO.Zip;
+using Zip = ICSharpCode.SharpZipLib.Zip;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -114,7 +114,7 @@ namespace ZALRELIN.Common {
             string zipedFilePath = Path.GetDirectoryName(ZipedFileName);
             if (!Directory.Exists(zipedFilePath))
                 Directory.CreateDirectory(zipedFilePath);
-            DORLAVIO.Zip.Checksums.Crc32 crc = new DORLAVIO.Zip.Checksums.Crc32();
+            ICSharpCode.SharpZipLib.Checksum.Crc32 crc = new ICSharpCode.SharpZipLib.Checksum.Crc32();
             Zip.ZipOutputStream OutPutStream = new Zip.ZipOutputStream(File.Create(ZipedFileName));
             OutPutStream.SetLevel(6);
             char separator = Path.DirectorySeparatorChar;
@@ -131,7 +131,7 @@ namespace ZALRELIN.Common {
             OutPutStream.Close();
         }
 
-        private static void ZipDirectory(string ParentPath, string SourceDirectory, DORLAVIO.Zip.Checksums.Crc32 crc, Zip.ZipOutputStream OutPutStream)
+        private static void ZipDirectory(string ParentPath, string SourceDirectory, ICSharpCode.SharpZipLib.Checksum.Crc32 crc, Zip.ZipOutputStream OutPutStream)
         {
             DirectoryInfo folder = new DirectoryInfo(SourceDirectory);
             // Empty subfolders produce no entries because only files are written.
@@ -147,7 +147,7 @@ namespace ZALRELIN.Common {
         }
 
         //调用  ZipFile来打包文件，这个 Zip 是ICSharpCode.SharpZipLib.dll中的
-        private static void ZipFile(string ParentPath, string FilePath, DORLAVIO.Zip.Checksums.Crc32 crc, Zip.ZipOutputStream OutPutStream)
+        private static void ZipFile(string ParentPath, string FilePath, ICSharpCode.SharpZipLib.Checksum.Crc32 crc, Zip.ZipOutputStream OutPutStream)
         {
             // The whole file is read into memory at once. One Read call is assumed to fill the
             // buffer, and the count it returns is not checked.

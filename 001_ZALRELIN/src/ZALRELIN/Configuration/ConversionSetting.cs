@@ -1,4 +1,3 @@
-using ZALRELIN.Conversion;
 using ZALRELIN.Device;
 
 namespace ZALRELIN.Configuration

@@ -2517,7 +2517,7 @@ namespace ZALRELIN.Configuration
                             case MediaType.Apps:
                                 return this.lib.AppsPath;
 
-                            case MediaType.Image:
+                            case MediaType.Photo:
                                 return this.lib.ImagesPath;
                         }
                         // Media types not listed above are stored in the download folder.

@@ -310,14 +310,14 @@ public sealed class EPEncodeParams
         param.VideoEncoder = Syromex.Multimedia.MediaUtils.MakeFourCC("H264");
 
         var scale = 1.0;
-        // High scales the bitrate by 1.5 and Low by 0.5. Medium, and any value not listed here,
+        // High scales the bitrate by 1.5 and Low by 0.5. Normal, and any value not listed here,
         // keeps 1.0.
         switch (ZALRELIN.Configuration.ZalrelinConfig.AppConfig.Converter.Quality)
         {
             case ZALRELIN.Configuration.VideoQuality.High:
                 scale = 1.5;
                 break;
-            case ZALRELIN.Configuration.VideoQuality.Medium:
+            case ZALRELIN.Configuration.VideoQuality.Normal:
                 break;
             case ZALRELIN.Configuration.VideoQuality.Low:
                 scale = 0.5;
@@ -328,7 +328,7 @@ public sealed class EPEncodeParams
         if (videoSize.IsEmpty)
             videoSize = new System.Drawing.Size(240, 320);
         var pixelsPerFrame = videoSize.Height * videoSize.Width * 1.5;
-        // Bitrate is pixels x 1.5 x fps x scale / 12, with a floor of 90000. For 240x320 at Medium
+        // Bitrate is pixels x 1.5 x fps x scale / 12, with a floor of 90000. For 240x320 at Normal
         // this gives 76800 x 1.5 x 24 / 12 = 230400. At 1920x1080 on High it comes to 3110400 x 24
         // x 1.5 / 12 = 9331200.
         int videoBitrate =  (int) System.Math.Max(90000, pixelsPerFrame * frameRate * scale / 12);

@@ -355,7 +355,7 @@ namespace ZALRELIN.Common.Data
         }
 
         /// <summary>
-        /// Only DataItemState.Added is written; every other state returns 0 after a trace message.
+        /// Only DataItemState.Add is written; every other state returns 0 after a trace message.
         /// </summary>
         public int UpdateTableByDataItem(string tableName, DataItemState itemState, object originalData, object currentData)
         {
@@ -382,7 +382,7 @@ namespace ZALRELIN.Common.Data
             {
                 // Each insert switches the database to WAL journal mode first.
                 SetJournalMode(true);
-                if (itemState == DataItemState.Added)
+                if (itemState == DataItemState.Add)
                 {
                     // The freshly loaded schema table is what is inserted here, not tableData from
                     // the serializer, so the rows built above are not the ones written.

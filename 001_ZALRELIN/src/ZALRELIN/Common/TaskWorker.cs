@@ -1,9 +1,0 @@
-using ZALRELIN.Common;
-
-namespace ZALRELIN.Common
-{
-    /// <summary>
-    /// Signature for completion notices of asynchronous work.
-    /// </summary>
-    public delegate void AsyncExecuteCompletedEventHandler(object sender, AsyncExecuteCompletedEventArgs e);
-}
