@@ -182,8 +182,8 @@ namespace ZALRELIN.Serialization
 			PropertyInfo[] propInfos = type.GetProperties(BindingFlags.Public | BindingFlags.Instance);
 			AddNewColumns(table, fieldInfos);
 			AddNewColumns(table, propInfos);
-			// The row is added before it is filled. For Delete, this means row.Delete marks an
-			// attached row as Deleted instead of discarding it.
+			// The row is added before it is filled. For Delete, the row is accepted first, so
+			// row.Delete marks it Deleted instead of discarding a row that was only Added.
 			DataRow row = table.NewRow();
 			table.Rows.Add(row);
 			switch (itemState)
@@ -193,6 +193,7 @@ namespace ZALRELIN.Serialization
 					break;
 				case Device.DataItemState.Delete:
 					Serialize(type, fieldInfos, propInfos, currentData, row);
+					row.AcceptChanges();
 					row.Delete();
 					break;
 				case Device.DataItemState.Update:
@@ -230,6 +231,7 @@ namespace ZALRELIN.Serialization
 					break;
 				case Device.DataItemState.Delete:
 					Serialize(type, fieldInfos, propInfos, currentData, row);
+					row.AcceptChanges();
 					row.Delete();
 					break;
 				case Device.DataItemState.Update:

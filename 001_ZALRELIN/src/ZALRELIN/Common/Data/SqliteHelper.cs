@@ -425,9 +425,8 @@ namespace ZALRELIN.Common.Data
         }
 
         /// <summary>
-        /// All rows go into one command with a single VALUES list, so only one row's values fit;
-        /// with several rows the same parameter names are added again. A table with no columns
-        /// inserts nothing and returns 0.
+        /// The insert runs once for each row, with that row's values bound, and the inserted rows
+        /// are counted. A table with no columns inserts nothing and returns 0.
         /// </summary>
         public int InsertTableData(DataTable table)
         {
@@ -463,26 +462,27 @@ namespace ZALRELIN.Common.Data
 
             cmd.CommandText = cmdText;
 
-            foreach (DataRow row in table.Rows)
-            {
-                foreach (DataColumn column in table.Columns)
-                {
-                    string fieldName = column.ColumnName;
-                    string itemName = string.Format("@{0}", fieldName);
-
-                    if (fieldName == "ROWID")
-                    {
-                        continue;
-                    }
-                    SqliteParameter param = new SqliteParameter(itemName);
-                    param.Value = row[column.ColumnName];
-                    int result = cmd.Parameters.Add(param);
-                }
-            }
-            
             try
             {
-                int count = cmd.ExecuteNonQuery();
+                int count = 0;
+                foreach (DataRow row in table.Rows)
+                {
+                    cmd.Parameters.Clear();
+                    foreach (DataColumn column in table.Columns)
+                    {
+                        string fieldName = column.ColumnName;
+                        string itemName = string.Format("@{0}", fieldName);
+
+                        if (fieldName == "ROWID")
+                        {
+                            continue;
+                        }
+                        SqliteParameter param = new SqliteParameter(itemName);
+                        param.Value = row[column.ColumnName];
+                        int result = cmd.Parameters.Add(param);
+                    }
+                    count += cmd.ExecuteNonQuery();
+                }
                 return count;
             }
             catch (System.Exception ex)
@@ -705,9 +705,9 @@ namespace ZALRELIN.Common.Data
         /// <returns>存在返回true。</returns>
         public bool DataBaseExists
         {
-            // Checks the file path the connection was built with; throws once the helper has been
-            // disposed.
-            get { return File.Exists(connection.DataSource); }
+            // Checks the file path the connection was built with (DataSource is only the bare
+            // name); throws once the helper has been disposed.
+            get { return File.Exists(new SqliteConnectionStringBuilder(connection.ConnectionString).DataSource); }
         }
 
         /// <summary>
