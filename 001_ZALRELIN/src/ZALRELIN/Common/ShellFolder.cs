@@ -1,6 +1,6 @@
 using System;
-using System.Runtime.InteropServices;
 using System.Text;
+using ZALRELIN.Configuration;
 
 namespace ZALRELIN.Common
 {
@@ -17,11 +17,8 @@ namespace ZALRELIN.Common
         public static string GetFolderPath(SpecialFolder folder)
         {
             StringBuilder path = new StringBuilder(NativeMethods.MAX_PATH);
-            SHGetFolderPath(IntPtr.Zero, (int)folder, IntPtr.Zero, 0, path);
+            ZalrelinConfig.WorkingDirectorySection.SHGetFolderPath(IntPtr.Zero, (int)folder, IntPtr.Zero, 0, path);
             return path.ToString();
         }
-
-        [DllImport("shfolder.dll", CharSet = CharSet.Auto)]
-        private static extern int SHGetFolderPath(IntPtr hwndOwner, int nFolder, IntPtr hToken, int dwFlags, StringBuilder pszPath);
     }
 }

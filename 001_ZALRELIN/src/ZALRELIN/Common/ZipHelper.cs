@@ -110,9 +110,9 @@ namespace ZALRELIN.Common {
                 throw new DirectoryNotFoundException("The specified directory " + SourceDirectory + " could not be found. Zipping aborderd");
             }
             // Creates the destination folder of the archive if it is missing. A bare file name
-            // gives an empty directory name here.
+            // gives an empty directory name here: the archive goes to the current folder.
             string zipedFilePath = Path.GetDirectoryName(ZipedFileName);
-            if (!Directory.Exists(zipedFilePath))
+            if (zipedFilePath != string.Empty && !Directory.Exists(zipedFilePath))
                 Directory.CreateDirectory(zipedFilePath);
             ICSharpCode.SharpZipLib.Checksum.Crc32 crc = new ICSharpCode.SharpZipLib.Checksum.Crc32();
             Zip.ZipOutputStream OutPutStream = new Zip.ZipOutputStream(File.Create(ZipedFileName));
@@ -154,9 +154,9 @@ namespace ZALRELIN.Common {
             FileStream fs = File.OpenRead(FilePath);
             byte[] buffer = new byte[fs.Length];
             int readed = fs.Read(buffer, 0, buffer.Length);
-            // The entry name is the path with the parent prefix removed. Replace removes every
-            // occurrence of the prefix, not only the leading one.
-            Zip.ZipEntry entry = new Zip.ZipEntry(FilePath.Replace(ParentPath, string.Empty));
+            // The entry name is the path with the leading parent prefix removed; the prefix is
+            // empty for a one-segment relative source folder.
+            Zip.ZipEntry entry = new Zip.ZipEntry(FilePath.Substring(ParentPath.Length));
             entry.DateTime = DateTime.Now;
             entry.Size = fs.Length;
             fs.Close();
