@@ -1,6 +1,10 @@
 using System;
 using System.IO;
 
+// The library keeps process-wide state (the settings document, MyApp, trace listeners), so tests
+// run one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace ZALRELIN.Tests
 {
     /// <summary>

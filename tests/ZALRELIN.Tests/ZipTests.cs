@@ -8,7 +8,6 @@ using ZALRELIN.Common;
 
 namespace ZALRELIN.Tests
 {
-    [Collection("MyApp")]
     public class ZipTests
     {
         /// <summary>

@@ -84,6 +84,23 @@ namespace ZALRELIN.Configuration
             fileName = Path.ChangeExtension(MyApp.ExecutablePath, ".xml");
         }
 
+        /// <summary>
+        /// Keys become element names. A key that is no valid name, or that decoding would change,
+        /// is stored encoded as XmlConvert encodes names; names read back are decoded.
+        /// </summary>
+        internal static string KeyToName(string key)
+        {
+            try
+            {
+                if (XmlConvert.DecodeName(XmlConvert.VerifyNCName(key)) == key)
+                    return key;
+            }
+            catch (XmlException)
+            {
+            }
+            return XmlConvert.EncodeLocalName(key);
+        }
+
         private bool SectionIsExeit(string section)
         {
             string prase = "/IniConfig/" + section;
@@ -94,12 +111,12 @@ namespace ZALRELIN.Configuration
         }
 
         /// <summary>
-        /// Section and key are spliced into an XPath, so they must be valid element names; XPath
-        /// errors are logged and read as empty.
+        /// Section and key are spliced into an XPath, so the section must be a valid element name;
+        /// the key goes in as its element name. XPath errors are logged and read as empty.
         /// </summary>
         private string getXmlNodeValue(string section, string key)
         {
-            string prase = "/IniConfig/" + section + "/" + key;
+            string prase = "/IniConfig/" + section + "/" + KeyToName(key);
 
             string val = string.Empty;
             try
@@ -217,7 +234,7 @@ namespace ZALRELIN.Configuration
             {
                 try
                 {
-                    dic.Add(childNode.Name, childNode.InnerText);
+                    dic.Add(XmlConvert.DecodeName(childNode.Name), childNode.InnerText);
                 }
                 catch (ArgumentException)
                 { }
@@ -247,7 +264,7 @@ namespace ZALRELIN.Configuration
             {
                 try
                 {
-                    dic.Add(childNode.InnerText, childNode.Name);
+                    dic.Add(childNode.InnerText, XmlConvert.DecodeName(childNode.Name));
                 }
                 catch (ArgumentException)
                 { }
@@ -304,7 +321,7 @@ namespace ZALRELIN.Configuration
         /// </summary>
         private void setXmlNodeValue(string section, string key, string value)
         {
-            string prase = "/IniConfig/" + section + "/" + key;
+            string prase = "/IniConfig/" + section + "/" + KeyToName(key);
             try
             {
                 XmlNode xmlNode = configXmlDocument.SelectSingleNode(prase);
@@ -367,7 +384,7 @@ namespace ZALRELIN.Configuration
                     WriteSection(section);
                     xmlNode = configXmlDocument.SelectSingleNode(prase);
                 }
-                XmlNode newNode = configXmlDocument.CreateNode(XmlNodeType.Element, sectionValue, null);
+                XmlNode newNode = configXmlDocument.CreateNode(XmlNodeType.Element, KeyToName(sectionValue), null);
                 xmlNode.AppendChild(newNode);
             }
             catch (Exception exception)
@@ -428,7 +445,7 @@ namespace ZALRELIN.Configuration
         /// </summary>
         public void DeleteKey(string Section, string Key)
         {
-            string serch = Section + "/" + Key;
+            string serch = Section + "/" + KeyToName(Key);
 
             string rootPath = "/IniConfig";
             XmlNode root = configXmlDocument.SelectSingleNode(rootPath);

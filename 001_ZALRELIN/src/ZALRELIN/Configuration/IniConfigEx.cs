@@ -82,7 +82,7 @@ namespace ZALRELIN.Configuration
         /// </summary>
         private String getXmlNodeValue(string section, string key)
         {
-            string path = "/IniConfig/" + section + "/" + key;
+            string path = "/IniConfig/" + section + "/" + IniConfig.KeyToName(key);
             string return_Val = string.Empty;
             try
             {
@@ -126,6 +126,7 @@ namespace ZALRELIN.Configuration
             bool v = defaultValue;
             if (!bool.TryParse(Value, out v))
             {
+                v = defaultValue;
                 int v1;
                 if (int.TryParse(Value, out v1))
                 {
@@ -150,11 +151,10 @@ namespace ZALRELIN.Configuration
         public Dictionary<String, String> ReadSection(String section)
         {
             Dictionary<String, String> allValue = new Dictionary<String, String>();
-            string sectionStr = "/" + section;
+            string sectionStr = section;
             String filter = "/IniConfig";
             XmlNode xn = configXmlDocumentEx.SelectSingleNode(filter);
-            // The leading slash makes this an absolute path from the document root, so it matches
-            // only when section names the root element itself.
+            // A path relative to the root element, so it matches the section elements.
             XmlNodeList xml = xn.SelectNodes(sectionStr);
             if (xml.Count < 1)
             {
@@ -166,7 +166,7 @@ namespace ZALRELIN.Configuration
             {
                 try
                 {
-                    allValue.Add(xenode.Name, xenode.InnerText);
+                    allValue.Add(XmlConvert.DecodeName(xenode.Name), xenode.InnerText);
                 }
                 catch (System.ArgumentException)
                 {
@@ -181,7 +181,7 @@ namespace ZALRELIN.Configuration
         public Dictionary<String, String> ReadSectionFlipNameValue(String section)
         {
             Dictionary<String, String> allValue = new Dictionary<String, String>();
-            string sectionStr = "/" + section;
+            string sectionStr = section;
             String filter = "/IniConfig";
             XmlNode xn = configXmlDocumentEx.SelectSingleNode(filter);
             XmlNodeList xml = xn.SelectNodes(sectionStr);
@@ -193,7 +193,7 @@ namespace ZALRELIN.Configuration
             {
                 try
                 {
-                    allValue.Add(xenode.InnerText, xenode.Name);
+                    allValue.Add(xenode.InnerText, XmlConvert.DecodeName(xenode.Name));
                 }
                 catch (System.ArgumentException)
                 {
@@ -205,7 +205,7 @@ namespace ZALRELIN.Configuration
         public String[] ReadSectionNames(String section)
         {
             List<String> allNames = new List<String>();
-            string sectionStr = "/" + section;
+            string sectionStr = section;
             String filter = "/IniConfig";
             XmlNode xn = configXmlDocumentEx.SelectSingleNode(filter);
             XmlNodeList xml = xn.SelectNodes(sectionStr);
@@ -224,7 +224,7 @@ namespace ZALRELIN.Configuration
         public String[] ReadSectionValues(String section)
         {
             List<String> allValues = new List<String>();
-            string sectionStr = "/" + section;
+            string sectionStr = section;
             String filter = "/IniConfig";
             XmlNode xn = configXmlDocumentEx.SelectSingleNode(filter);
             XmlNodeList xml = xn.SelectNodes(sectionStr);
