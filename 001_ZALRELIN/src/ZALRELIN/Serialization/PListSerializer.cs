@@ -25,14 +25,14 @@ namespace ZALRELIN.Serialization {
 			MemberInfo memberInfo = null;
 			foreach (FieldInfo fi in fiArr) {
 				object[] attributes = fi.GetCustomAttributes(typeof(XmlIgnoreAttribute), true);
-				if (attributes == null) {
+				if (attributes.Length == 0) {
 					memberInfo = fi;
 					break;
 				}
 			}
 			foreach (PropertyInfo pi in propInfoArr) {
 				object[] attributes = pi.GetCustomAttributes(typeof(XmlIgnoreAttribute), true);
-				if (attributes == null) {
+				if (attributes.Length == 0) {
 					memberInfo = pi;
 					break;
 				}
@@ -181,7 +181,8 @@ namespace ZALRELIN.Serialization {
 		}
 		/// <summary>
 		/// Coerces a raw plist value to the member type. A string given to a byte[] member is
-		/// decoded as Base64. Enums accept a name, matched without regard to case, or a boxed int.
+		/// decoded as Base64. Enums accept an XmlEnum name or a name, matched without regard to
+		/// case, or a boxed int.
 		/// The unboxing cast throws for any other numeric type, and SetMemberValue catches and logs
 		/// that.
 		/// </summary>
@@ -194,7 +195,7 @@ namespace ZALRELIN.Serialization {
 			else if (memberType.IsEnum)
 			{
 				if (value is string)
-					value = Enum.Parse(memberType, value as String, true);
+					value = Enum.Parse(memberType, XmlValueToEnumValue(memberType, value).ToString(), true);
 				else
 					value = Enum.ToObject(memberType, (int)value);
 			}
@@ -817,9 +818,9 @@ namespace ZALRELIN.Serialization {
 				if (pi != null) {
 					try {
 						object value = pi.GetValue(obj, null);
-						// Enum properties are unboxed as int, which throws for other underlying
-						// types. The catch then returns null and the member is skipped.
-						return pi.PropertyType.IsEnum ? GetEnumValue(pi.PropertyType, (int)value) :
+						// Enum properties yield the XmlEnum name or the enum value, as enum
+						// fields do.
+						return pi.PropertyType.IsEnum ? GetEnumValue(pi.PropertyType, value) :
 							(pi.PropertyType.IsGenericType == true ? value : (value is byte[] ? value : Convert.ChangeType(value, pi.PropertyType)));
 					}
 					catch (Exception e) {
