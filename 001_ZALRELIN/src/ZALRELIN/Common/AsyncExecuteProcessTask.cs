@@ -18,6 +18,10 @@ namespace ZALRELIN.Common
         string processName;
         bool isExited;
         bool completedOnProcessExited;
+        // In synchronous mode both pipes are read from the start, so a program that writes more
+        // than a pipe holds can still exit.
+        System.Threading.Tasks.Task<string> outputRead;
+        System.Threading.Tasks.Task<string> errorRead;
 
         AsyncExecuteCompletedEventHandler execCompleted;
         AsyncExecuteCompletedEventHandler newOutputLine;
@@ -157,6 +161,17 @@ namespace ZALRELIN.Common
                             // ends.
                             isExited = process.WaitForExit(100);
                         }
+                        if (isExited && !IsCancelled)
+                        {
+                            // Without a timeout WaitForExit also waits for the asynchronous
+                            // readers to reach the end of both pipes.
+                            process.WaitForExit();
+                        }
+                    }
+                    else
+                    {
+                        outputRead = process.StandardOutput.ReadToEndAsync();
+                        errorRead = process.StandardError.ReadToEndAsync();
                     }
                 }
             }
@@ -165,9 +180,9 @@ namespace ZALRELIN.Common
                 exception = ex;
                 Trace.WriteLine(ex);
             }
-            // In synchronous mode nothing completes here; the caller must call WaitDone, which
-            // reads the redirected streams itself.
-            if (!Synchronous)
+            // In synchronous mode only a failed start completes here; otherwise the caller must
+            // call WaitDone, which collects the redirected output and completes the task.
+            if (!Synchronous || exception != null)
             {
                 try
                 {
@@ -196,7 +211,7 @@ namespace ZALRELIN.Common
 
         public override bool WaitDone(int millisecondsTimeout)
         {
-            if (Synchronous)
+            if (Synchronous && !IsCompleted)
             {
                 int now = Environment.TickCount;
 
@@ -212,16 +227,16 @@ namespace ZALRELIN.Common
 
                 if (isExited)
                 {
-                    // Stdout is read fully before stderr, so a child that fills the stderr pipe
-                    // while stdout is still open can block; here the process has already exited.
-                    outputResult.Append(process.StandardOutput.ReadToEnd());
+                    outputResult.Append(outputRead.Result);
 
-                    string ret = process.StandardError.ReadToEnd();
+                    string ret = errorRead.Result;
                     errorOutput.Append(ret);
 
                     // Error text is appended after all standard output, so the combined result
                     // keeps stdout and stderr as separate blocks rather than interleaved.
                     outputResult.Append(ret);
+                    OnProgress(100);
+                    OnCompleted((Exception)null);
                 }
 
                 return isExited;
@@ -246,7 +261,9 @@ namespace ZALRELIN.Common
                 do
                 {
                     isExited = process.WaitForExit(100);
-                    if (IsCancelled)
+                    // A program that ends without output ends the wait: in asynchronous mode the
+                    // task completes once its output is read, in synchronous mode at the exit.
+                    if (IsCancelled || IsCompleted || (Synchronous && isExited))
                     {
                         break;
                     }
@@ -265,13 +282,12 @@ namespace ZALRELIN.Common
         }
 
         /// <summary>
-        /// Runs on a thread-pool thread and can race the polling loop, so DoComplete may be reached
-        /// twice for one run.
+        /// Runs on a thread-pool thread. It only records the exit: the task completes once the
+        /// output is read, in OnExecute or WaitDone.
         /// </summary>
         private void OnProcessExited(object sender, EventArgs e)
         {
             isExited = true;
-            OnCompleted(null);
         }
 
         void process_ErrorDataReceived(object sender, DataReceivedEventArgs e)

@@ -1,4 +1,5 @@
 using System.IO;
+using ZALRELIN.Device;
 
 namespace ZALRELIN.Common
 {
@@ -14,6 +15,15 @@ namespace ZALRELIN.Common
             {
                 source.CopyTo(destination, bufferSize);
             }
+        }
+
+        /// <summary>
+        /// A task that copies the rest of the source into a new file at destPath, creating its
+        /// folder; it runs once started.
+        /// </summary>
+        public static AsyncTask CopyToAsync(Stream source, string destPath, int bufferSize, SyncCompletedHandler completed, object userState)
+        {
+            return new AsyncCopyStreamToFile(source, destPath, bufferSize, completed, userState);
         }
     }
 }

@@ -258,8 +258,8 @@ namespace ZALRELIN.Device
                             if (task.StartByScheduler(this, synchronous))
                             {   //started successfuly
                                 if (synchronous)
-                                {   //this is the only synchronous work
-                                    this.workingTasks.Add(task);
+                                {   //this is the only synchronous work; it has already left the
+                                    //working list through OnTaskCompleted
                                     workDone = true;
                                 }
                             } 

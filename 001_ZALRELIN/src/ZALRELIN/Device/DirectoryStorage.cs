@@ -6,7 +6,7 @@ namespace ZALRELIN.Device
 	/// Writable directory. Building a child FileStorage does not touch the disk, and files are only
 	/// made by Create.
 	/// </summary>
-	public class DirectoryStorage : DirectorySource, IDirectoryStorage
+	public class DirectoryStorage : DirectorySource, IDirectoryStorage, IDriveStorage
 	{
 		public DirectoryStorage (string folder) : base(folder)
 		{

@@ -28,7 +28,7 @@ namespace ZALRELIN.Device
 
 		public string FullName {
 			get {
-				return fileInfo.Name;
+				return fileInfo.FullName;
 			}
 		}
 

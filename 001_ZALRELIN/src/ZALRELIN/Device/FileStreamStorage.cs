@@ -22,7 +22,7 @@ namespace ZALRELIN.Device
 		#region IFileInfoName implementation
 		public string FullName {
 			get {
-				return fileInfo.Name;
+				return fileInfo.FullName;
 			}
 		}
 

@@ -187,10 +187,12 @@ namespace ZALRELIN.Device
                         }
                     }
                 }
-                if (this.suspendCount == 0)
-                {
-                    bool b = StartSchedule(true);
-                }
+            }
+            // The queue runs outside the lock, so Add, Clear and CancelWorking are not held up by
+            // the running task.
+            if (this.suspendCount == 0)
+            {
+                bool b = StartSchedule(true);
             }
         }
         private void AsyncStartSchedule(bool synchronous)
