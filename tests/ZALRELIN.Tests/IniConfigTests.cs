@@ -77,8 +77,8 @@ namespace ZALRELIN.Tests
                 string file = dir.File("c.xml");
                 File.WriteAllText(file, "<IniConfig><Sites><a>1</a><b>2</b></Sites></IniConfig>");
                 var config = new IniConfig(file);
-                Assert.Equal(new[] { "Sites" }, config.ReadSectionNames("Sites"));
-                Assert.Equal(new[] { "12" }, config.ReadSectionValues("Sites"));
+                Assert.Equal(new[] { "a", "b" }, config.ReadSectionNames("Sites"));
+                Assert.Equal(new[] { "1", "2" }, config.ReadSectionValues("Sites"));
                 config.WriteSectionItems("Sites", new Dictionary<string, string> { { "c", "3" } });
                 Assert.Equal(new Dictionary<string, string> { { "c", "3" } }, config.ReadSection("Sites"));
                 config.WriteSection("Empty");
@@ -107,8 +107,8 @@ namespace ZALRELIN.Tests
                 Assert.Equal("d", config.ReadValue("S", "none", "d"));
                 Assert.Equal(new Dictionary<string, string> { { "b", "yes" }, { "n", "2" }, { "t", "true" }, { "v", "x" } }, config.ReadSection("S"));
                 Assert.Equal("n", config.ReadSectionFlipNameValue("S")["2"]);
-                Assert.Equal(new[] { "S" }, config.ReadSectionNames("S"));
-                Assert.Equal(new[] { "yes2truex" }, config.ReadSectionValues("S"));
+                Assert.Equal(new[] { "b", "n", "t", "v" }, config.ReadSectionNames("S"));
+                Assert.Equal(new[] { "yes", "2", "true", "x" }, config.ReadSectionValues("S"));
             }
         }
 

@@ -285,9 +285,10 @@ namespace ZALRELIN.Configuration
             if (xmlNodeList.Count < 1)
                 return lst.ToArray();
 
-            foreach (XmlNode node in xmlNodeList)
+            // The key names of the first matching section, as ReadSection reads them.
+            foreach (XmlNode node in xmlNodeList[0].ChildNodes)
             {
-                lst.Add(node.Name);
+                lst.Add(XmlConvert.DecodeName(node.Name));
             }
 
             return lst.ToArray();
@@ -306,7 +307,7 @@ namespace ZALRELIN.Configuration
             if (xmlNodeList.Count < 1)
                 return lst.ToArray();
 
-            foreach (XmlNode node in xmlNodeList)
+            foreach (XmlNode node in xmlNodeList[0].ChildNodes)
             {
                 lst.Add(node.InnerText);
             }

@@ -213,10 +213,10 @@ namespace ZALRELIN.Configuration
             {
                 return allNames.ToArray();
             }
-            // Returns the names or text of the matching nodes themselves, not of their children.
-            foreach (XmlNode xenode in xml)
+            // The key names of the first matching section, as ReadSection reads them.
+            foreach (XmlNode xenode in xml[0].ChildNodes)
             {
-                allNames.Add(xenode.Name);
+                allNames.Add(XmlConvert.DecodeName(xenode.Name));
             }
             return allNames.ToArray();
         }
@@ -232,7 +232,7 @@ namespace ZALRELIN.Configuration
             {
                 return allValues.ToArray();
             }
-            foreach (XmlNode xenode in xml)
+            foreach (XmlNode xenode in xml[0].ChildNodes)
             {
                 allValues.Add(xenode.InnerText);
             }

@@ -2468,16 +2468,17 @@ namespace ZALRELIN.Configuration
             {
                 get
                 {
-                    string str = base.ReadValue("AppStorePath", string.Empty);
+                    // An empty or missing value means <documents>\<company>\<product>\Images.
+                    string str = base.ReadValue("ImageStorePath", string.Empty);
                     if (string.IsNullOrEmpty(str))
                     {
-                        str = Path.Combine(ShellFolder.GetFolderPath(ShellFolder.SpecialFolder.MyDocuments), string.Format(@"{0}\{1}\{2}", MyApp.CompanyName, MyApp.ProductName, "Apps"));
+                        str = Path.Combine(ShellFolder.GetFolderPath(ShellFolder.SpecialFolder.MyDocuments), string.Format(@"{0}\{1}\{2}", MyApp.CompanyName, MyApp.ProductName, DefaultImagesPath));
                     }
                     return str;
                 }
                 set
                 {
-                    this.WriteValue("AppStorePath", value);
+                    this.WriteValue("ImageStorePath", value);
                 }
             }
 
