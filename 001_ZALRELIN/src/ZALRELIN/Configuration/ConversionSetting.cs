@@ -1,3 +1,4 @@
+using ZALRELIN.Conversion;
 using ZALRELIN.Device;
 
 namespace ZALRELIN.Configuration
