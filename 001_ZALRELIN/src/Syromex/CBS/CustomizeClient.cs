@@ -39,7 +39,7 @@ namespace Syromex.CBS
         [DllImport("WSUtilities.dll", CharSet = CharSet.Unicode)]
         private static extern IntPtr CustomizeNameEnumeratorW(int entorType, [MarshalAs(UnmanagedType.LPTStr)]string valueType, [MarshalAs(UnmanagedType.LPTStr)]string language);
         [DllImport("WSUtilities.dll", CharSet = CharSet.Unicode)]
-        private static extern bool EnumerateCustomizeNameW(IntPtr enumerator, [MarshalAs(UnmanagedType.LPTStr)]string value, long valueSize);
+        private static extern bool EnumerateCustomizeNameW(IntPtr enumerator, [MarshalAs(UnmanagedType.LPTStr)]StringBuilder value, long valueSize);
         [DllImport("WSUtilities.dll", CharSet = CharSet.Unicode)]
         private static extern void ReleaseCustomizeNameEnumerator(IntPtr enumerator);
         #endregion
@@ -485,11 +485,11 @@ namespace Syromex.CBS
         private static List<string> GetSupportLang()
         {
             List<string> lanList = new List<string>();
-            string name = new string('\0',MAX_SETTING_LEN);
+            StringBuilder name = new StringBuilder(MAX_SETTING_LEN);
             IntPtr enumerator = CustomizeNameEnumeratorW((int)NameEnumertorType.LanguageName,string.Empty,m_currentLang.ToString());
             while (EnumerateCustomizeNameW(enumerator,name, MAX_SETTING_LEN))
             {
-                lanList.Add(string.Copy(name));
+                lanList.Add(name.ToString());
             }
             ReleaseCustomizeNameEnumerator( enumerator);
             return lanList;

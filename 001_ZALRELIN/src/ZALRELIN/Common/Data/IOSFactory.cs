@@ -75,7 +75,7 @@ namespace ZALRELIN.Common.Data
 		public static extern int CreateMobileDevMgr([MarshalAs(UnmanagedType.LPStr)] string cid, out IntPtr ppObj);
 
 		[DllImport("@executable_path/../MonoBundle/SEiMobileDeviceLib.dylib", EntryPoint = "ReleaseObj", ExactSpelling = true)]
-		public static extern void ReleaseObj([MarshalAs(UnmanagedType.LPStruct)] string cid, IntPtr handle);
+		public static extern void ReleaseObj([MarshalAs(UnmanagedType.LPStr)] string cid, IntPtr handle);
 
 		private static int CreateMobileDevMgr(string cid, out object obj)
 		{
