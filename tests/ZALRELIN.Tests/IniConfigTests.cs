@@ -60,6 +60,7 @@ namespace ZALRELIN.Tests
                 Dictionary<string, string> section = config.ReadSection("Keys");
                 Assert.Equal(keys, section.Keys);
                 Assert.Equal("a b", config.ReadSectionFlipNameValue("Keys")["v-a b"]);
+                Assert.Equal("d", config.ReadValue("Keys", "", "d"));
                 config.DeleteKey("Keys", "R&D");
                 Assert.Null(config.ReadValue("Keys", "R&D", null));
 

@@ -98,6 +98,11 @@ namespace ZALRELIN.Configuration
             catch (XmlException)
             {
             }
+            catch (ArgumentNullException)
+            {
+                // A null or empty key stays as it is, and its lookups fail as they did before.
+                return key;
+            }
             return XmlConvert.EncodeLocalName(key);
         }
 
