@@ -19,11 +19,20 @@ namespace ZALRELIN.Tests
         {
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Home, ".config"));
             Environment.SetEnvironmentVariable("HOME", Home);
+            AsProgram(() => Directory.CreateDirectory(ZalrelinConfig.MyAppDataPath));
+        }
+
+        /// <summary>
+        /// Runs the action with the test assembly in the output folder standing where the
+        /// application's program stands (MyApp.ExecutablePath), as the build lays it out.
+        /// </summary>
+        public static void AsProgram(Action action)
+        {
             FieldInfo executablePath = typeof(MyApp).GetField("executablePath", BindingFlags.NonPublic | BindingFlags.Static);
             executablePath.SetValue(null, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ZALRELIN.Tests.dll"));
             try
             {
-                Directory.CreateDirectory(ZalrelinConfig.MyAppDataPath);
+                action();
             }
             finally
             {

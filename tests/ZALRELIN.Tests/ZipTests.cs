@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using System.Text;
 using ICSharpCode.SharpZipLib.Zip;
 using Xunit;
@@ -123,9 +122,7 @@ namespace ZALRELIN.Tests
         [Fact]
         public void UnzipsThroughTheHelperProgram()
         {
-            FieldInfo executablePath = typeof(MyApp).GetField("executablePath", BindingFlags.NonPublic | BindingFlags.Static);
-            executablePath.SetValue(null, Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "ZALRELIN.Tests.dll"));
-            try
+            AppStart.AsProgram(() =>
             {
                 using (var dir = new TempDir())
                 {
@@ -134,11 +131,7 @@ namespace ZALRELIN.Tests
                     Assert.Equal("C", File.ReadAllText(dir.File("by proc/a b/c.txt")));
                     Assert.False(ZipHelper.unZipByProc(dir.File("p.zip"), dir.File("bad"), "wrong"));
                 }
-            }
-            finally
-            {
-                executablePath.SetValue(null, null);
-            }
+            });
         }
     }
 }
