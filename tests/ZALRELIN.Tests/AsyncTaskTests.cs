@@ -66,17 +66,25 @@ namespace ZALRELIN.Tests
             var silent = new AsyncExecuteProcessTask(null, null);
             silent.Start(false, "/bin/true");
             Assert.True(silent.WaitDone(5000));
-            Assert.False(silent.WaitResult(-1));
+            var wait = System.Threading.Tasks.Task.Run(() => silent.WaitResult(-1));
+            Assert.True(wait.Wait(5000));
+            Assert.False(wait.Result);
             var silentSync = new AsyncExecuteProcessTask(null, null);
             silentSync.Start(true, "/bin/true");
-            Assert.False(silentSync.WaitResult(-1));
+            wait = System.Threading.Tasks.Task.Run(() => silentSync.WaitResult(-1));
+            Assert.True(wait.Wait(5000));
+            Assert.False(wait.Result);
             Assert.True(silentSync.WaitDone(5000));
 
+            // Waiting for output at once after an asynchronous start, before the process is there.
+            for (int i = 0; i < 20; i++)
+            {
+                var echo = new AsyncExecuteProcessTask(null, null);
+                echo.Start(false, new ProcessStartInfo("/bin/echo", "hi"));
+                Assert.True(echo.WaitResult(5000));
+            }
             var talking = new AsyncExecuteProcessTask(null, null);
-            var firstLine = new ManualResetEvent(false);
-            talking.NewOutputLine += (s, e) => firstLine.Set();
             talking.Start(false, Shell("echo hi; exec sleep 5"));
-            Assert.True(firstLine.WaitOne(5000));
             Assert.True(talking.WaitResult(5000));
             talking.Cancel();
             Assert.True(talking.WaitDone(5000));

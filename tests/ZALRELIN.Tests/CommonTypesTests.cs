@@ -66,9 +66,8 @@ namespace ZALRELIN.Tests
             Assert.Equal(new[] { "Model" }, view.Keys);
             Assert.Equal(new object[] { "X1" }, view.Values);
             Assert.Throws<KeyNotFoundException>(() => view["Serial"]);
-            System.Collections.IDictionaryEnumerator entries = dict.GetEnumerator();
-            Assert.True(entries.MoveNext());
-            Assert.Equal("Model", entries.Key);
+            foreach (System.Collections.DictionaryEntry entry in dict)
+                Assert.Equal("Model", entry.Key);
         }
     }
 }

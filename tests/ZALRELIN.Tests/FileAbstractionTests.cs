@@ -52,9 +52,10 @@ namespace ZALRELIN.Tests
             {
                 var storage = new FileStorage(dir.File("new/deep/f.txt"));
                 Assert.Equal(dir.File("new/deep/f.txt"), storage.FullName);
-                Assert.False(new FileStorage(dir.File("new/deep/f.txt")).Exists);
+                Assert.False(storage.Exists);
                 using (var writer = new StreamWriter(storage.Create(FileOptions.None)))
                     writer.Write("long text");
+                Assert.True(storage.Exists);
                 using (var writer = new StreamWriter(storage.Create(FileOptions.None)))
                     writer.Write("short");
                 Assert.Equal("short", File.ReadAllText(dir.File("new/deep/f.txt")));
@@ -75,6 +76,11 @@ namespace ZALRELIN.Tests
                     Assert.Equal(dir.File("new/deep/f.txt"), streamStorage.FullName);
                     Assert.Equal("f.txt", streamStorage.Name);
                     Assert.Equal(5, streamStorage.Length);
+                    stream.Position = 5;
+                    stream.WriteByte((byte)'!');
+                    stream.Flush();
+                    streamStorage.Refresh();
+                    Assert.Equal(6, streamStorage.Length);
                     Assert.Throws<InvalidOperationException>(() => streamStorage.CreationTime = DateTime.Now);
                 }
                 storage.Delete();

@@ -81,12 +81,12 @@ namespace ZALRELIN.Tests
             dict.Add("z", "last added first");
             dict.Add("a", new NSArray(1, "two"));
             return new NSArray("text <&>", 42, 5000000000L, 2.5, true, false,
-                new DateTime(2020, 5, 6, 7, 8, 9, DateTimeKind.Local), new byte[] { 1, 2, 3 }, dict, new NSArray());
+                new DateTime(2020, 5, 6, 7, 8, 9, DateTimeKind.Local), new byte[] { 1, 2, 3 }, dict, new NSArray(), "  ", ulong.MaxValue);
         }
 
         private static void AssertAllKinds(NSArray array)
         {
-            Assert.Equal(10, array.Count);
+            Assert.Equal(12, array.Count);
             Assert.Equal("text <&>", array[0]);
             Assert.Equal(42, array[1]);
             Assert.Equal(5000000000L, array[2]);
@@ -99,6 +99,8 @@ namespace ZALRELIN.Tests
             Assert.Equal(new[] { "z", "a" }, dict.Keys);
             Assert.Equal(new object[] { 1, "two" }, ((NSArray)dict["a"]).ToArray());
             Assert.Empty((NSArray)array[9]);
+            Assert.Equal("  ", array[10]);
+            Assert.Equal(ulong.MaxValue, array[11]);
         }
 
         [Fact]
@@ -224,6 +226,9 @@ namespace ZALRELIN.Tests
             var parent = new NSDictionary();
             serializer.SerializeToNewChild(parent, typeof(Record), new Record { Id = 1, Name = "a", Age = 31 }, before);
             Assert.Equal(new Dictionary<string, object> { { "Id", 1 }, { "Age", 31 } }, (NSDictionary)parent["Record"]);
+            // A second call merges into the same dictionary.
+            serializer.SerializeToNewChild(parent, typeof(Record), new Record { Id = 1, Name = "c", Age = 30 }, before);
+            Assert.Equal(new Dictionary<string, object> { { "Id", 1 }, { "Age", 31 }, { "Name", "c" } }, (NSDictionary)parent["Record"]);
         }
     }
 }

@@ -73,7 +73,7 @@ namespace ZALRELIN.Tests
             scheduler.Start(another);
             while (log.Count < 2)
                 Thread.Sleep(10);
-            scheduler.CancelWorking();
+            Assert.True(System.Threading.Tasks.Task.Run(() => scheduler.CancelWorking()).Wait(10000));
             Assert.True(another.WaitDone(10000));
         }
 

@@ -36,7 +36,7 @@ namespace ZALRELIN.Tests
                 Assert.False(db.DataBaseExists);
                 db.ExecuteNonQuery(CreatePeople);
                 Assert.True(db.DataBaseExists);
-                Assert.Equal(1, db.ExecuteNonQuery("INSERT INTO people (Name, Kind) VALUES (@n, 'Special')", new SqliteParameter("@n", "Ann")));
+                Assert.Equal(1, db.ExecuteNonQuery("INSERT INTO people (Name, Kind) VALUES (@n, @k)", new SqliteParameter("@n", "Ann"), new SqliteParameter("@k", "Special")));
                 Assert.Equal(1L, db.GetLastInsertRowId());
                 Assert.True(db.TableExists("people"));
                 Assert.False(db.TableExists("nobody"));
@@ -75,7 +75,7 @@ namespace ZALRELIN.Tests
                 Assert.Equal(Kind.Special, read[0].Kind);
                 Assert.Equal("kept", read[0].Scratch);
                 Assert.Equal("Bob", db.ExecuteDataItem<Person>("SELECT * FROM people WHERE Id=@id", new SqliteParameter("@id", 2)).Name);
-                Assert.Null(db.ExecuteDataItem<Person>("SELECT * FROM people WHERE Id=9"));
+                Assert.Null(db.ExecuteDataItem<Person>("SELECT * FROM people WHERE Id=@id", new SqliteParameter("@id", 9)));
 
                 DataTable table = db.ExecuteDataTable("SELECT * FROM people ORDER BY Id");
                 table.Rows[0]["Name"] = "Anna";
@@ -111,13 +111,13 @@ namespace ZALRELIN.Tests
             {
                 db.ExecuteNonQuery(CreatePeople);
                 Assert.Equal(2, db.ExecuteNonQuery(new[] { "INSERT INTO people (Name) VALUES (@n)", "INSERT INTO people (Name) VALUES (@n)" }, new SqliteParameter("@n", "x")));
-                Assert.Equal(-1, db.ExecuteNonQuery(new[] { "INSERT INTO people (Name) VALUES ('y')", "INSERT INTO nowhere VALUES (1)" }));
+                Assert.Equal(-1, db.ExecuteNonQuery(new[] { "INSERT INTO people (Name) VALUES (@n)", "INSERT INTO nowhere VALUES (@n)" }, new SqliteParameter("@n", "y")));
                 Assert.True(db.ExecuteTransaction(new[] { "INSERT INTO people (Name) VALUES (@n)" }, new[] { new[] { new SqliteParameter("@n", "z") } }));
                 Assert.False(db.ExecuteTransaction(new[] { "DELETE FROM people", "bad sql" }));
                 Assert.False(db.ExecuteTransaction(null));
-                using (SqliteTransaction open = db.Execute(new[] { "DELETE FROM people WHERE Name='x'" }, null))
+                using (SqliteTransaction open = db.Execute(new[] { "DELETE FROM people WHERE Name=@n" }, new[] { new[] { new SqliteParameter("@n", "x") } }))
                     open.Rollback();
-                using (SqliteTransaction open = db.Execute(new[] { "DELETE FROM people WHERE Name='z'" }, null))
+                using (SqliteTransaction open = db.Execute(new[] { "DELETE FROM people WHERE Name=@n" }, new[] { new[] { new SqliteParameter("@n", "z") } }))
                     open.Commit();
                 Assert.Equal("x,x", db.ExecuteGetField("SELECT group_concat(Name) FROM people"));
             }
@@ -134,7 +134,7 @@ namespace ZALRELIN.Tests
                 Assert.Equal(0, db.ExecuteQuery("bad sql").Rows.Count);
                 db.Close();
                 Assert.Throws<DataException>(() => db.ExecuteDataTable("SELECT 1"));
-                var missing = new SqliteHelper(dir.File("missing.db"), null, false);
+                var missing = new SqliteHelper(dir.File("missing.db"), "pw", false);
                 Assert.False(File.Exists(dir.File("missing.db")));
             }
         }
@@ -148,10 +148,12 @@ namespace ZALRELIN.Tests
                 using (var db = new SqliteHelper(file, "s3cret"))
                 {
                     db.ExecuteNonQuery("CREATE TABLE t (v TEXT)");
-                    db.ExecuteNonQuery("INSERT INTO t VALUES ('hidden')");
+                    db.ExecuteNonQuery("INSERT INTO t VALUES (@v)", new SqliteParameter("@v", "hidden"));
                 }
                 Assert.DoesNotContain("hidden", File.ReadAllText(file));
                 using (var db = new SqliteHelper(file, "s3cret"))
+                    Assert.Equal("hidden", db.ExecuteScalar("SELECT v FROM t"));
+                using (var db = new SqliteHelper(file, "s3cret", false))
                     Assert.Equal("hidden", db.ExecuteScalar("SELECT v FROM t"));
                 using (var db = new SqliteHelper(file))
                     Assert.Null(db.ExecuteScalar("SELECT v FROM t"));

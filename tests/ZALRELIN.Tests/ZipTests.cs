@@ -35,7 +35,9 @@ namespace ZALRELIN.Tests
                 var progress = new List<int>();
                 ZipHelper.ZipFile(dir.File("a.txt"), dir.File("a.zip"), 9, (s, e) => progress.Add(e.ProgressPercentage));
                 Assert.Equal(100, progress[progress.Count - 1]);
-                Assert.True(ZipHelper.UnZipFile(dir.File("a.zip"), dir.File("out"), null, null));
+                progress.Clear();
+                Assert.True(ZipHelper.UnZipFile(dir.File("a.zip"), dir.File("out"), null, (s, e) => progress.Add(e.ProgressPercentage)));
+                Assert.Equal(100, progress[progress.Count - 1]);
                 Assert.Equal(new string('a', 5000), File.ReadAllText(dir.File("out/a.txt")));
 
                 File.Delete(dir.File("a.txt"));

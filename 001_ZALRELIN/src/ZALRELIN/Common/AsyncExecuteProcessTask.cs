@@ -17,6 +17,8 @@ namespace ZALRELIN.Common
         Process process;
         string processName;
         bool isExited;
+        // Set once the process has started, so WaitResult never waits on a process that is not there yet.
+        volatile bool isStarted;
         bool completedOnProcessExited;
         // In synchronous mode both pipes are read from the start, so a program that writes more
         // than a pipe holds can still exit.
@@ -144,11 +146,12 @@ namespace ZALRELIN.Common
                 if (process.Start())
                 {
                     processName = Path.GetFileName(startInfo.FileName);
+                    isStarted = true;
                     if (!Synchronous)
                     {
-                        // Async reading is only started in asynchronous mode; the synchronous path
-                        // reads StandardOutput with ReadToEnd, and mixing the two modes on one
-                        // stream throws.
+                        // Async reading by lines is only started in asynchronous mode; the
+                        // synchronous path reads both pipes with ReadToEndAsync, and mixing the two
+                        // modes on one stream throws.
                         process.BeginOutputReadLine();
                         process.BeginErrorReadLine();
                         OnExecuted();
@@ -157,8 +160,7 @@ namespace ZALRELIN.Common
                         while (!IsCompleted && !IsCancelled && !isExited)
                         {
                             // WaitForExit(int) may return before the asynchronous readers have
-                            // drained the pipes, so late lines can still arrive after this loop
-                            // ends.
+                            // drained the pipes; the WaitForExit() below waits for them.
                             isExited = process.WaitForExit(100);
                         }
                         if (isExited && !IsCancelled)
@@ -260,7 +262,11 @@ namespace ZALRELIN.Common
 
                 do
                 {
-                    isExited = process.WaitForExit(100);
+                    // In asynchronous mode the process is made and started on a pool thread.
+                    if (isStarted)
+                        isExited = process.WaitForExit(100);
+                    else
+                        Thread.Sleep(10);
                     // A program that ends without output ends the wait: in asynchronous mode the
                     // task completes once its output is read, in synchronous mode at the exit.
                     if (IsCancelled || IsCompleted || (Synchronous && isExited))

@@ -321,10 +321,10 @@ namespace ZALRELIN.Common {
                             long inStreamLen = 0;
                             try
                             {
-                                // If the entry stream cannot report its length, progress is not
-                                // raised and success falls back to having written at least one
+                                // The length comes from the entry; if it is unknown, progress is
+                                // not raised and success falls back to having written at least one
                                 // byte.
-                                inStreamLen = reader.Length;
+                                inStreamLen = entry.Size;
                             }
                             catch (Exception)
                             { }

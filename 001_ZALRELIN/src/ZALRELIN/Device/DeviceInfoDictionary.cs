@@ -17,12 +17,11 @@ namespace ZALRELIN.Device
 
     /// <summary>
     /// Hides the inherited generic enumerator so foreach over this type yields DictionaryEntry
-    /// items rather than KeyValuePair; the boxed struct enumerator is returned as
-    /// IDictionaryEnumerator.
+    /// items rather than KeyValuePair, through the dictionary's IDictionary enumerator.
     /// </summary>
     new public IDictionaryEnumerator GetEnumerator()
     {
-      return base.GetEnumerator();
+      return ((IDictionary)this).GetEnumerator();
     }
 
     ICollection IDeviceInfoDictionary.Keys

@@ -7,7 +7,7 @@ namespace ZALRELIN.Device
 {
 	/// <summary>
 	/// Writable storage for one file path. Metadata comes from a FileInfo that caches after its
-	/// first read, and Refresh does nothing.
+	/// first read, until Refresh or Create reads it again.
 	/// </summary>
 	public class FileStorage : IStreamStorage , IFileStreamStorage
 	{
@@ -108,7 +108,9 @@ namespace ZALRELIN.Device
 			// folder is left as it is. fileInfo.Create truncates an existing file, and options is
 			// not used.
 			fileInfo.Directory.Create ();
-			return fileInfo.Create ();
+			Stream stream = fileInfo.Create ();
+			fileInfo.Refresh ();
+			return stream;
 		}
 		#endregion
 
@@ -127,7 +129,7 @@ namespace ZALRELIN.Device
 		#region IFileInfoRefresh implementation
 		public void Refresh ()
 		{
-
+			fileInfo.Refresh ();
 		}
 
 		public bool IsVirtual {

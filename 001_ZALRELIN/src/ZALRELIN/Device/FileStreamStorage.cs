@@ -14,8 +14,8 @@ namespace ZALRELIN.Device
 	
 		public FileStreamStorage (FileStream storage,bool owned) : base(storage,owned)
 		{
-			// FileInfo caches file data after its first read, and Refresh here does nothing, so
-			// values reflect that snapshot.
+			// FileInfo caches file data after its first read, so values reflect that snapshot
+			// until Refresh.
 			fileInfo = new FileInfo(storage.Name);
 		
 		}
@@ -115,7 +115,7 @@ namespace ZALRELIN.Device
 		#region IFileInfoRefresh implementation
 		public void Refresh ()
 		{
-		
+			fileInfo.Refresh ();
 		}
 
 		public bool IsVirtual {

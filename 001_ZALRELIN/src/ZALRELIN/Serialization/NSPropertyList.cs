@@ -58,6 +58,8 @@ namespace ZALRELIN.Serialization
 		{
 			XmlDocument doc = new XmlDocument();
 			doc.XmlResolver = null;
+			// A string of spaces only is a value too.
+			doc.PreserveWhitespace = true;
 			return doc;
 		}
 
@@ -84,7 +86,7 @@ namespace ZALRELIN.Serialization
 
 		/// <summary>
 		/// Turns one value element into its CLR value: dict to NSDictionary, array to NSArray,
-		/// integer to int (long when it does not fit), real to double, true/false to bool, date to
+		/// integer to int (long, or ulong above long's range, when it does not fit), real to double, true/false to bool, date to
 		/// a local DateTime, data to byte[] and string to string.
 		/// </summary>
 		public static object NodeToObject(XmlElement node)
@@ -115,7 +117,9 @@ namespace ZALRELIN.Serialization
 				case "string":
 					return text;
 				case "integer":
-					long number = long.Parse(text, NumberStyles.Integer, CultureInfo.InvariantCulture);
+					long number;
+					if (!long.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out number))
+						return ulong.Parse(text, NumberStyles.Integer, CultureInfo.InvariantCulture);
 					if (number >= int.MinValue && number <= int.MaxValue)
 						return (int)number;
 					return number;

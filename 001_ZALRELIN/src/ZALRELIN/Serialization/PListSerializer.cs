@@ -1003,23 +1003,23 @@ namespace ZALRELIN.Serialization {
 			{
 				if (childType.IsEnum)
 				{
-					Node.Add(elementName, newChildObj.ToString());
+					Node[elementName] = newChildObj.ToString();
 				}
 				else
 				{
-					Node.Add(elementName, newChildObj);
+					Node[elementName] = newChildObj;
 				}
 			}
 			else if (newChildObj is IEnumerable)
 			{
 				NSArray childEle = new NSArray();
-				Node.Add(elementName, childEle);
+				Node[elementName] = childEle;
 				SerializeEnumerable(childEle, memberInfo, (IEnumerable)newChildObj);
 			}
 			else
 			{
 				NSDictionary childEle = new NSDictionary();
-				Node.Add(elementName, childEle);
+				Node[elementName] = childEle;
 				// Nested objects are diffed recursively against the old nested value, so only
 				// their changed members are written.
 				SerializeObject(childEle, memberInfo, childType, newChildObj, oldChildObj);

@@ -25,7 +25,7 @@ namespace ZALRELIN.Common.Data
 		{
             // The file must already exist (FailIfMissing=true); an open failure is only logged, so
             // the instance is returned with a closed connection that later calls reopen.
-            connection = new SqliteConnection(string.Format("Data Source={0};FailIfMissing=true;Pooling={1}", src, pooling.ToString()));
+            connection = new SqliteConnection(string.Format("Data Source={0};Password={1};FailIfMissing=true;Pooling={2}", src, password, pooling.ToString()));
             try
             {
                 connection.Open();
@@ -165,7 +165,7 @@ namespace ZALRELIN.Common.Data
         /// </summary>
         private static SqliteConnection OpenAndSetPassword(string src, string password, bool pooling)
         {
-            SqliteConnection connection = new SqliteConnection(string.Format("Data Source={0};FailIfMissing=true;Pooling={1}", src, pooling.ToString()));
+            SqliteConnection connection = new SqliteConnection(string.Format("Data Source={0};Password={1};FailIfMissing=true;Pooling={2}", src, password, pooling.ToString()));
             connection.Open();
             connection.ChangePassword(password);
             return connection;
