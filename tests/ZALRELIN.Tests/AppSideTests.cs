@@ -81,28 +81,33 @@ namespace ZALRELIN.Tests
         }
 
         /// <summary>
-        /// Mono's shell execute here never hands a URL to xdg-open, so OpenUrl falls back to
-        /// iexplore.exe, which is not here: it reports false and opens nothing.
+        /// Mono's shell execute here does not hand URLs on, so OpenUrl falls back to iexplore.exe:
+        /// the stand-in in stubs/iexplore passes the URL to xdg-open, which starts $BROWSER.
         /// </summary>
         [Fact]
-        public void OpenUrlOpensNothingHere()
+        public void OpenUrlHandsThePageToTheBrowser()
         {
             using (var dir = new TempDir())
             {
                 string browser = dir.File("browser.sh");
-                File.WriteAllText(browser, "#!/bin/sh\necho \"$1\" > '" + dir.File("opened.txt") + "'\n");
+                File.WriteAllText(browser, "#!/bin/sh\necho \"$1\" >> '" + dir.File("opened.txt") + "'\n");
                 System.Diagnostics.Process.Start("chmod", "+x " + browser).WaitForExit();
+                string stub = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../stubs/iexplore"));
+                string previousPath = Environment.GetEnvironmentVariable("PATH");
                 string previous = Environment.GetEnvironmentVariable("BROWSER");
+                Environment.SetEnvironmentVariable("PATH", stub + ":" + previousPath);
                 Environment.SetEnvironmentVariable("BROWSER", browser);
                 try
                 {
-                    Assert.False(Utils.OpenUrl("http://example.invalid/page?x=1", false));
-                    Assert.False(Utils.OpenUrlWithIE("http://example.invalid/page", true));
-                    Thread.Sleep(500);
-                    Assert.False(File.Exists(dir.File("opened.txt")));
+                    Assert.True(Utils.OpenUrl("http://example.invalid/page?x=1", true));
+                    for (int i = 0; i < 50 && !File.Exists(dir.File("opened.txt")); i++)
+                        Thread.Sleep(100);
+                    Thread.Sleep(100);
+                    Assert.Equal("http://example.invalid/page?x=1\n", File.ReadAllText(dir.File("opened.txt")));
                 }
                 finally
                 {
+                    Environment.SetEnvironmentVariable("PATH", previousPath);
                     Environment.SetEnvironmentVariable("BROWSER", previous);
                 }
             }
