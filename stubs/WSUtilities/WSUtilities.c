@@ -43,13 +43,14 @@ static xmlNodePtr languages(void)
     return NULL;
 }
 
+/* The element of that language; a language the file does not hold answers from its ENG element. */
 static xmlNodePtr language_node(const char *language)
 {
     xmlNodePtr list = languages();
     for (xmlNodePtr node = list ? list->children : NULL; node; node = node->next)
         if (is_element(node, language))
             return node;
-    return NULL;
+    return language && strcmp(language, "ENG") != 0 ? language_node("ENG") : NULL;
 }
 
 /* The item of that name in that language; an empty type takes settings and URLs alike. */

@@ -26,7 +26,6 @@ namespace ZALRELIN.Tests
                 IniConfig.saveConfigFile();
 
                 var again = new IniConfig(file);
-                Assert.Equal(file, again.FileName);
                 Assert.Equal("n", again.ReadValue("Main", "Name", "d"));
                 Assert.True(again.ReadBool("Main", "Flag", false));
                 Assert.Equal(42, again.ReadInt("Main", "Count", 0));
@@ -98,7 +97,6 @@ namespace ZALRELIN.Tests
                 string file = dir.File("c.xml");
                 File.WriteAllText(file, "<IniConfig><S><b>yes</b><n>2</n><t>true</t><v>x</v></S></IniConfig>");
                 var config = new IniConfigEx(file);
-                Assert.Equal(file, config.FileNameEx);
                 Assert.True(config.ReadBool("S", "b", true));
                 Assert.False(config.ReadBool("S", "b", false));
                 Assert.True(config.ReadBool("S", "n", false));

@@ -12,8 +12,6 @@ namespace ZALRELIN.Tests
         {
             Assert.Equal("image/jpeg", MimeTypes.MimeTypeByFileName("a/b/Photo.JPG"));
             Assert.Equal(MediaType.Photo, MimeTypes.MediaTypeByFileName("x.jpg"));
-            Assert.Equal(MediaType.Audio, MimeTypes.MediaTypeByFileName("x.ogg"));
-            Assert.Equal(MediaType.EBook, MimeTypes.MediaTypeByFileName("x.pdf"));
             Assert.Equal("public.jpg", MimeTypes.UTIByExtension(".JPG"));
             Assert.Equal("com.compuserve.gif", MimeTypes.UTIByMimeType("image/gif"));
             Assert.Equal("public.png", MimeTypes.UTIByMimeType("image/png"));

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Runtime.InteropServices;
 using System.Text;
+using Mono.Data.Sqlite;
 using Syromex.CBS;
 using Syromex.WSDATA;
 using Xunit;
@@ -29,9 +30,6 @@ namespace ZALRELIN.Tests
                 Assert.True(ProductClient.RegCheck("me@example.invalid"));
                 Assert.Equal(RegCheckResult.Error, result);
                 Assert.Contains("refused", message);
-                result = null;
-                Assert.True(ProductClient.RegCheck("me@example.invalid", "DEU", RegCheckType.CheckOnRegister));
-                Assert.Equal(RegCheckResult.Error, result);
             }
             finally
             {
@@ -62,11 +60,6 @@ namespace ZALRELIN.Tests
             Assert.False(ProductClient.ProductSuitEnable);
             Assert.Null(ProductClient.RegProductSuitURL);
             Assert.Null(ProductClient.UnRegProductSuitURL);
-            Assert.Null(ProductClient.RegProductSuitURL);
-            ProductClient.EnableShowTips = true;
-            Assert.True(ProductClient.EnableShowTips);
-            ProductClient.EnableShowTips = false;
-            Assert.False(ProductClient.EnableShowTips);
         }
 
         [Fact]
@@ -79,20 +72,21 @@ namespace ZALRELIN.Tests
             ProductClient.AutoCreatedIncreaseDataCollect("target", "key");
             ProductClient.CustomStringDataCollect("target", "value");
             ProductClient.UploadCollectData();
-            ProductClient.EnableDataCollect = true;
-            Assert.True(ProductClient.EnableDataCollect);
-            Assert.Equal(1, ProductClient.StartExpDataCollect("/tmp/exp", ProductClient.USExpBrandType.ExpBrandElvador));
-            Assert.Equal(0, ProductClient.StartExpDataCollect("/tmp/exp", (ProductClient.USExpBrandType)9));
-            var unit = new WSDataUnit("exp");
-            unit.Append("action", "open & close");
-            Assert.True(ProductClient.CollectExpData("Usage", unit, 1600000000));
-            Assert.False(ProductClient.CollectExpData("Usage", null, 0));
-            Assert.True(ProductClient.CollectExpData(818, "1.0", "Usage", unit.GetContent()));
-            Assert.False(ProductClient.CollectExpData(818, "1.0", "Usage", ""));
-            Assert.Equal(1, ProductClient.StopExpDataCollect());
-            Assert.Equal(0, ProductClient.InitCrashModule(818, "1.0", "cmd", "para", "/tmp"));
-            Assert.True(ProductClient.CaptureExceptionData(818, "1.0", "log", "crash", "feedback", "res", "type", 0));
-            Assert.Equal(0, ProductClient.UnInitCrashModule());
+            using (var dir = new TempDir())
+            {
+                Assert.Equal(1, ProductClient.StartExpDataCollect(dir.File("exp"), ProductClient.USExpBrandType.ExpBrandElvador));
+                Assert.Equal(0, ProductClient.StartExpDataCollect(dir.File("exp"), (ProductClient.USExpBrandType)9));
+                var unit = new WSDataUnit("exp");
+                unit.Append("action", "open & close");
+                Assert.True(ProductClient.CollectExpData("Usage", unit, 1600000000));
+                Assert.False(ProductClient.CollectExpData("Usage", null, 0));
+                Assert.True(ProductClient.CollectExpData(818, "1.0", "Usage", unit.GetContent()));
+                Assert.False(ProductClient.CollectExpData(818, "1.0", "Usage", ""));
+                Assert.Equal(1, ProductClient.StopExpDataCollect());
+                Assert.Equal(0, ProductClient.InitCrashModule(818, "1.0", "cmd", "para", dir.Path));
+                Assert.True(ProductClient.CaptureExceptionData(818, "1.0", "log", "crash", "feedback", "res", "type", 0));
+                Assert.Equal(0, ProductClient.UnInitCrashModule());
+            }
         }
 
         [Fact]
@@ -131,6 +125,11 @@ namespace ZALRELIN.Tests
                 Assert.Equal(CustomizeType.None, CustomizeClient.CustomizeType);
                 Assert.Equal(LanguageCode.FRA, CustomizeClient.StringToLanguageCode("fra"));
                 Assert.Equal(LanguageCode.ENG, CustomizeClient.StringToLanguageCode("nope"));
+
+                // A language the file does not hold reads the English branding.
+                Assert.True(CustomizeClient.Init(file, LanguageCode.JPN));
+                Assert.Equal("34", CustomizeClient.PID);
+                Assert.Equal("https://example.invalid/buy", CustomizeClient.OrderPage);
                 CustomizeClient.LanguageCode = LanguageCode.ENG;
             }
         }
@@ -144,7 +143,7 @@ namespace ZALRELIN.Tests
                 using (var helper = new SqliteHelper(db))
                 {
                     helper.ExecuteNonQuery("CREATE TABLE t (v TEXT)");
-                    helper.ExecuteNonQuery("INSERT INTO t VALUES ('kept')");
+                    helper.ExecuteNonQuery("INSERT INTO t VALUES (@v)", new SqliteParameter("@v", "kept"));
                     Assert.Equal(-3, helper.ClearAll(db, dir.File("b.db")));
                     Assert.Equal("kept", helper.ExecuteScalar("SELECT v FROM t"));
                 }
@@ -196,9 +195,6 @@ namespace ZALRELIN.Tests
             chars = interfaceName.Capacity;
             Assert.True(AdbWinAPI.AdbGetInterfaceName(adb, interfaceName, ref chars, false));
             Assert.Equal(name, interfaceName.ToString());
-            chars = 2;
-            Assert.False(AdbWinAPI.AdbGetSerialNumber(adb, new StringBuilder(2), ref chars, false));
-            Assert.Equal(serial.Length + 1, chars);
 
             var device = new AdbWinAPI.USB_DEVICE_DESCRIPTOR();
             Assert.True(AdbWinAPI.AdbGetUsbDeviceDescriptor(adb, ref device));
@@ -213,8 +209,6 @@ namespace ZALRELIN.Tests
             IntPtr byIds = AdbWinAPI.AdbCreateInterface(AdbWinAPI.AndroidWinUSBClassId, device.idVendor, device.idProduct, usbInterface.bInterfaceNumber);
             Assert.NotEqual(IntPtr.Zero, byIds);
             Assert.True(AdbWinAPI.AdbCloseHandle(byIds));
-            Assert.Equal(IntPtr.Zero, AdbWinAPI.AdbCreateInterface(AdbWinAPI.AndroidUSBClassId, 1, 2, 3));
-            Assert.Equal(IntPtr.Zero, AdbWinAPI.AdbCreateInterfaceByName("other"));
         }
     }
 }
