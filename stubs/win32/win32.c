@@ -9,6 +9,7 @@
  * version. ZALRELIN.dll.config maps the Windows library names here.
  */
 #define _GNU_SOURCE
+#include <dlfcn.h>
 #include <errno.h>
 #include <fcntl.h>
 #include <limits.h>
@@ -36,31 +37,18 @@ void *GetCurrentProcess(void)
 }
 
 /*
- * The running program: for a program run by mono, the assembly mono was given; otherwise the
- * executable itself.
+ * The running program: for a program run by mono, the main assembly's file as Mono holds it
+ * (a full path, whatever the current folder is now); otherwise the executable itself.
  */
 int GetModuleFileName(void *module, char *buffer, int length)
 {
     char path[PATH_MAX] = "";
-    char args[8192];
-    int fd = open("/proc/self/cmdline", O_RDONLY);
-    ssize_t n = fd < 0 ? -1 : read(fd, args, sizeof args - 1);
-    if (fd >= 0)
-        close(fd);
-    if (n > 0) {
-        args[n] = '\0';
-        const char *base = strrchr(args, '/');
-        base = base ? base + 1 : args;
-        if (strncmp(base, "mono", 4) == 0) {
-            for (char *arg = args + strlen(args) + 1; arg < args + n; arg += strlen(arg) + 1) {
-                if (arg[0] != '-') {
-                    if (!realpath(arg, path))
-                        path[0] = '\0';
-                    break;
-                }
-            }
-        }
-    }
+    void *(*get_main)(void) = (void *(*)(void))dlsym(RTLD_DEFAULT, "mono_assembly_get_main");
+    void *(*get_image)(void *) = (void *(*)(void *))dlsym(RTLD_DEFAULT, "mono_assembly_get_image");
+    const char *(*get_filename)(void *) = (const char *(*)(void *))dlsym(RTLD_DEFAULT, "mono_image_get_filename");
+    void *assembly = get_main && get_image && get_filename ? get_main() : NULL;
+    if (assembly)
+        snprintf(path, sizeof path, "%s", get_filename(get_image(assembly)));
     if (path[0] == '\0') {
         ssize_t len = readlink("/proc/self/exe", path, sizeof path - 1);
         path[len > 0 ? len : 0] = '\0';

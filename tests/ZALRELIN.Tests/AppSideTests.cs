@@ -20,6 +20,26 @@ namespace ZALRELIN.Tests
             Assert.False(string.IsNullOrEmpty(MyApp.ProductName));
             Assert.False(string.IsNullOrEmpty(MyApp.CompanyName));
             Assert.False(string.IsNullOrEmpty(MyApp.ProductVersion));
+
+            // A program started by a relative path, as the README starts the example, that
+            // changes its current folder before it asks for its own.
+            using (var dir = new TempDir())
+            {
+                foreach (string name in new[] { "ZALRELIN.dll", "ZALRELIN.dll.config", "libwin32.so" })
+                    File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, name), dir.File(name));
+                File.WriteAllText(dir.File("probe.cs"), "class P { static void Main() { System.IO.Directory.SetCurrentDirectory(\"/\"); System.Console.Write(ZALRELIN.Common.MyApp.StartupPath); } }");
+                Assert.Equal(0, Run(dir.Path, "mcs", "-r:ZALRELIN.dll probe.cs").ExitCode);
+                var probe = Run(dir.Path, "mono", "probe.exe");
+                Assert.Equal(dir.Path, probe.StandardOutput.ReadToEnd());
+            }
+        }
+
+        private static System.Diagnostics.Process Run(string folder, string program, string arguments)
+        {
+            var info = new System.Diagnostics.ProcessStartInfo(program, arguments) { WorkingDirectory = folder, UseShellExecute = false, RedirectStandardOutput = true };
+            var process = System.Diagnostics.Process.Start(info);
+            Assert.True(process.WaitForExit(30000));
+            return process;
         }
 
         [Fact]
