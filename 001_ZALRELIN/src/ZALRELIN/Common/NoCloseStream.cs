@@ -15,15 +15,37 @@ namespace ZALRELIN.Common
             this.baseStream = baseStream;
         }
 
-        public override bool CanRead { get { return baseStream.CanRead; } }
-        public override bool CanSeek { get { return baseStream.CanSeek; } }
-        public override bool CanWrite { get { return baseStream.CanWrite; } }
-        public override long Length { get { return baseStream.Length; } }
+        public override bool CanRead {
+            get {
+                return baseStream.CanRead;
+            }
+        }
 
-        public override long Position
-        {
-            get { return baseStream.Position; }
-            set { baseStream.Position = value; }
+        public override bool CanSeek {
+            get {
+                return baseStream.CanSeek;
+            }
+        }
+
+        public override bool CanWrite {
+            get {
+                return baseStream.CanWrite;
+            }
+        }
+
+        public override long Length {
+            get {
+                return baseStream.Length;
+            }
+        }
+
+        public override long Position {
+            get {
+                return baseStream.Position;
+            }
+            set {
+                baseStream.Position = value;
+            }
         }
 
         public override void Flush()
