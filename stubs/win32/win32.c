@@ -11,7 +11,6 @@
 #define _GNU_SOURCE
 #include <dlfcn.h>
 #include <errno.h>
-#include <fcntl.h>
 #include <limits.h>
 #include <pthread.h>
 #include <stdint.h>
@@ -45,7 +44,8 @@ int GetModuleFileName(void *module, char *buffer, int length)
     char path[PATH_MAX] = "";
     void *(*get_main)(void) = (void *(*)(void))dlsym(RTLD_DEFAULT, "mono_assembly_get_main");
     void *(*get_image)(void *) = (void *(*)(void *))dlsym(RTLD_DEFAULT, "mono_assembly_get_image");
-    const char *(*get_filename)(void *) = (const char *(*)(void *))dlsym(RTLD_DEFAULT, "mono_image_get_filename");
+    const char *(*get_filename)(void *) =
+        (const char *(*)(void *))dlsym(RTLD_DEFAULT, "mono_image_get_filename");
     void *assembly = get_main && get_image && get_filename ? get_main() : NULL;
     if (assembly)
         snprintf(path, sizeof path, "%s", get_filename(get_image(assembly)));

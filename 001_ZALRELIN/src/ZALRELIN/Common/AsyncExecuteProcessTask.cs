@@ -17,7 +17,8 @@ namespace ZALRELIN.Common
         Process process;
         string processName;
         bool isExited;
-        // Set once the process has started, so WaitResult never waits on a process that is not there yet.
+        // Set once the process has started, so WaitResult never waits on a process that is not
+        // there yet.
         volatile bool isStarted;
         bool completedOnProcessExited;
         // In synchronous mode both pipes are read from the start, so a program that writes more
