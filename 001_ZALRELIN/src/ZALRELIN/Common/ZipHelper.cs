@@ -318,16 +318,9 @@ namespace ZALRELIN.Common {
                         using (Stream reader = zipFile.GetInputStream(entry))
                         using (Stream writer = file.Create())
                         {
-                            long inStreamLen = 0;
-                            try
-                            {
-                                // The length comes from the entry; if it is unknown, progress is
-                                // not raised and success falls back to having written at least one
-                                // byte.
-                                inStreamLen = entry.Size;
-                            }
-                            catch (Exception)
-                            { }
+                            // The length comes from the entry; if it is unknown, progress is not
+                            // raised and success falls back to having written at least one byte.
+                            long inStreamLen = entry.Size;
                             byte[] tempBuffer = new byte[8196];
                             int readLen;
                             int percent = 0;
