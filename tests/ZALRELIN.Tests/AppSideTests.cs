@@ -111,7 +111,7 @@ namespace ZALRELIN.Tests
             {
                 string browser = dir.File("browser.sh");
                 File.WriteAllText(browser, "#!/bin/sh\necho \"$1\" >> '" + dir.File("opened.txt") + "'\n");
-                System.Diagnostics.Process.Start("chmod", "+x " + browser).WaitForExit();
+                Run(dir.Path, "chmod", "+x browser.sh");
                 string stub = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../stubs/iexplore"));
                 string previousPath = Environment.GetEnvironmentVariable("PATH");
                 string previous = Environment.GetEnvironmentVariable("BROWSER");
