@@ -80,13 +80,14 @@ namespace ZALRELIN.Tests
             var dict = new NSDictionary();
             dict.Add("z", "last added first");
             dict.Add("a", new NSArray(1, "two"));
+            dict.Add("", "");
             return new NSArray("text <&>", 42, 5000000000L, 2.5, true, false,
-                new DateTime(2020, 5, 6, 7, 8, 9, DateTimeKind.Local), new byte[] { 1, 2, 3 }, dict, new NSArray(), "  ", ulong.MaxValue);
+                new DateTime(2020, 5, 6, 7, 8, 9, DateTimeKind.Local), new byte[] { 1, 2, 3 }, dict, new NSArray(), "  ", ulong.MaxValue, "", new byte[0]);
         }
 
         private static void AssertAllKinds(NSArray array)
         {
-            Assert.Equal(12, array.Count);
+            Assert.Equal(14, array.Count);
             Assert.Equal("text <&>", array[0]);
             Assert.Equal(42, array[1]);
             Assert.Equal(5000000000L, array[2]);
@@ -96,11 +97,14 @@ namespace ZALRELIN.Tests
             Assert.Equal(new DateTime(2020, 5, 6, 7, 8, 9), array[6]);
             Assert.Equal(new byte[] { 1, 2, 3 }, array[7]);
             var dict = (NSDictionary)array[8];
-            Assert.Equal(new[] { "z", "a" }, dict.Keys);
+            Assert.Equal(new[] { "z", "a", "" }, dict.Keys);
+            Assert.Equal("", dict[""]);
             Assert.Equal(new object[] { 1, "two" }, ((NSArray)dict["a"]).ToArray());
             Assert.Empty((NSArray)array[9]);
             Assert.Equal("  ", array[10]);
             Assert.Equal(ulong.MaxValue, array[11]);
+            Assert.Equal("", array[12]);
+            Assert.Equal(new byte[0], array[13]);
         }
 
         [Fact]

@@ -214,12 +214,28 @@ namespace ZALRELIN.Serialization
 
 		public void Save(string fileName)
 		{
-			ToXml().Save(fileName);
+			using (XmlWriter writer = XmlWriter.Create(fileName, WriterSettings(true)))
+			{
+				ToXml().Save(writer);
+			}
 		}
 
 		public void Save(Stream stream)
 		{
-			ToXml().Save(stream);
+			using (XmlWriter writer = XmlWriter.Create(stream, WriterSettings(true)))
+			{
+				ToXml().Save(writer);
+			}
+		}
+
+		/// <summary>
+		/// An XmlWriter indents without putting whitespace into an empty element, which the reader would keep as its value.
+		/// </summary>
+		private static XmlWriterSettings WriterSettings(bool indent)
+		{
+			XmlWriterSettings settings = new XmlWriterSettings();
+			settings.Indent = indent;
+			return settings;
 		}
 
 		/// <summary>
@@ -240,9 +256,7 @@ namespace ZALRELIN.Serialization
 		public string SaveToXml(bool indent)
 		{
 			StringBuilder xml = new StringBuilder();
-			XmlWriterSettings settings = new XmlWriterSettings();
-			settings.Indent = indent;
-			using (XmlWriter writer = XmlWriter.Create(xml, settings))
+			using (XmlWriter writer = XmlWriter.Create(xml, WriterSettings(indent)))
 			{
 				ToXml().Save(writer);
 			}
