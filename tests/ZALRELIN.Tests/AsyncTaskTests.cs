@@ -34,6 +34,12 @@ namespace ZALRELIN.Tests
             Assert.Equal(task.ResultStr, task.Result);
             Assert.Equal(new[] { "err", "out" }, lines.ToArray().OrderBy());
             Assert.Equal("state", task.AsyncState);
+
+            // Both pipes at once: every line of each reaches the result.
+            var both = new AsyncExecuteProcessTask(null, null);
+            both.Start(false, Shell("seq 1 300000 & seq 1 300000 1>&2; wait"));
+            Assert.True(both.WaitDone(20000));
+            Assert.Equal(600000, both.ResultStr.Split('\n').Length - 1);
         }
 
         [Fact]

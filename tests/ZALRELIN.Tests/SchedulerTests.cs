@@ -25,6 +25,14 @@ namespace ZALRELIN.Tests
             }, null, null, name);
         }
 
+        /// <summary>
+        /// A task of another type, for finds by type.
+        /// </summary>
+        private sealed class OtherTask : AsyncTask
+        {
+            public OtherTask() : base((task, state) => true, null, null, "other") { }
+        }
+
         [Fact]
         public void SingleSchedulerRunsOneAtATime()
         {
@@ -40,6 +48,7 @@ namespace ZALRELIN.Tests
             Assert.True(scheduler.Remove(removed));
             Assert.False(scheduler.Remove(removed));
             Assert.Same(second, scheduler.Find<AsyncTask>(t => t != null && (string)t.AsyncState == "2"));
+            Assert.Null(scheduler.Find<OtherTask>(t => (string)t.AsyncState == "other"));
             Assert.True(scheduler.StartSchedule(false));
             while (log.Count == 0)
                 Thread.Sleep(10);
@@ -104,6 +113,7 @@ namespace ZALRELIN.Tests
         {
             var log = new List<string>();
             var scheduler = new AsyncTaskParallelScheduler(2);
+            scheduler.CancelWorking();
             var hold = new ManualResetEvent(false);
             var tasks = new List<AsyncTask>();
             for (int i = 0; i < 4; i++)
@@ -117,6 +127,7 @@ namespace ZALRELIN.Tests
             Assert.Equal(2, scheduler.WorkingTaskCount);
             Assert.Equal(2, log.Count);
             Assert.NotNull(scheduler.Find<AsyncTask>(t => t == tasks[3]));
+            Assert.Null(scheduler.Find<OtherTask>(t => (string)t.AsyncState == "other"));
             scheduler.MaxParallelTaskCount = 3;
             while (log.Count < 3)
                 Thread.Sleep(10);

@@ -302,7 +302,9 @@ namespace ZALRELIN.Common
             // A null Data marks end of stream; empty lines are dropped as well.
             if (!string.IsNullOrEmpty(e.Data))
             {
-                outputResult.AppendLine(e.Data);
+                // Output and error lines arrive on two reader threads; both write outputResult.
+                lock (outputResult)
+                    outputResult.AppendLine(e.Data);
                 // Unlike outputResult, error lines are joined with no separator.
                 errorOutput.Append(e.Data);
                 OnNewOutputLine(e.Data);
@@ -313,7 +315,8 @@ namespace ZALRELIN.Common
         {
             if (!string.IsNullOrEmpty(e.Data))
             {
-                outputResult.AppendLine(e.Data);
+                lock (outputResult)
+                    outputResult.AppendLine(e.Data);
                 OnNewOutputLine(e.Data);
             }
         }

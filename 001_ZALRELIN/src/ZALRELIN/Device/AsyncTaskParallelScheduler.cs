@@ -87,9 +87,12 @@ namespace ZALRELIN.Device
         {
             lock (syncRoot)
             {
-                foreach (ISchedulableAsyncTask task in this.workingTasks)
+                if (workingTasks != null)
                 {
-                    task.Cancel();
+                    foreach (ISchedulableAsyncTask task in this.workingTasks)
+                    {
+                        task.Cancel();
+                    }
                 }
             }
         }
@@ -150,7 +153,7 @@ namespace ZALRELIN.Device
         }
 
         /// <summary>
-        /// The predicate also gets null for tasks that are not of type T, so it must accept null.
+        /// Tasks that are not of type T are passed over; the predicate sees only T.
         /// </summary>
         public T Find<T>(Predicate<T> pred)
             where T : class, ISchedulableAsyncTask
@@ -162,7 +165,7 @@ namespace ZALRELIN.Device
                     foreach (ISchedulableAsyncTask task in this.workingTasks)
                     {
                         T t = task as T;
-                        if (pred(t))
+                        if (t != null && pred(t))
                         {
                             return t;
                         }
@@ -173,7 +176,7 @@ namespace ZALRELIN.Device
                     foreach (ISchedulableAsyncTask task in this.taskQueue)
                     {
                         T t = task as T;
-                        if (pred(t))
+                        if (t != null && pred(t))
                         {
                             return t;
                         }

@@ -132,7 +132,7 @@ namespace ZALRELIN.Device
                     foreach (ISchedulableAsyncTask task in this.taskQueue)
                     {
                         t = task as T;
-                        if (pred(t))
+                        if (t != null && pred(t))
                         {
                             return t;
                         }
@@ -205,12 +205,16 @@ namespace ZALRELIN.Device
         /// </summary>
         void DoStartSchedule(object state)
         {
-            if (this.isScheduling || this.suspendCount != 0)
-            {   //you can not start while you are scheduling.
-                return;
-            }
+            // Checked and set under the lock, so two threads cannot both start scheduling.
+            lock (this.syncRoot)
+            {
+                if (this.isScheduling || this.suspendCount != 0)
+                {   //you can not start while you are scheduling.
+                    return;
+                }
 
-            this.isScheduling = true;
+                this.isScheduling = true;
+            }
 
             try
             {
