@@ -12,6 +12,7 @@ namespace ZALRELIN.Tests
         public int Number;
         public byte[] Data { get; set; }
         public int? Maybe;
+        public Kind Kind { get; set; }
         [NonSerialized]
         public string Skip = "kept";
     }
@@ -22,7 +23,10 @@ namespace ZALRELIN.Tests
         public void ObjectsToRowsAndBack()
         {
             var people = new[] { new Person { Id = 1, Name = "Ann", Nickname = "A", Kind = Kind.Special } };
-            DataTable table = new RowSerializer().Serialize<Person>(people);
+            var serializer = new RowSerializer();
+            serializer.Serialize<Person>(people);
+            // The same serializer again.
+            DataTable table = serializer.Serialize<Person>(people);
             Assert.Equal(new[] { "Id", "nick", "Name", "Kind" }, new[] { table.Columns[0].ColumnName, table.Columns[1].ColumnName, table.Columns[2].ColumnName, table.Columns[3].ColumnName });
             Assert.Null(table.Columns["Scratch"]);
             Assert.Equal(DataRowState.Added, table.Rows[0].RowState);
@@ -30,6 +34,13 @@ namespace ZALRELIN.Tests
             Person back = new RowSerializer().Deserialize<Person>(table)[0];
             Assert.Equal("A", back.Nickname);
             Assert.Equal(Kind.Special, back.Kind);
+
+            // A nullable member, with and without a value.
+            DataTable blobs = serializer.Serialize<Blob>(new[] { new Blob { Maybe = 5 }, new Blob() });
+            Assert.Equal(typeof(int), blobs.Columns["Maybe"].DataType);
+            var blobsBack = serializer.Deserialize<Blob>(blobs);
+            Assert.Equal(5, blobsBack[0].Maybe);
+            Assert.Null(blobsBack[1].Maybe);
         }
 
         [Fact]
@@ -42,6 +53,8 @@ namespace ZALRELIN.Tests
             Assert.Equal("Ann", updated["Name", DataRowVersion.Original]);
             Assert.Equal("Anna", updated["Name"]);
             Assert.Equal(DataRowState.Deleted, new RowSerializer().Serialize(null, after, DataItemState.Delete).Rows[0].RowState);
+            DataRow deleted = new RowSerializer().Serialize(before, null, DataItemState.Delete).Rows[0];
+            Assert.Equal("Ann", deleted["Name", DataRowVersion.Original]);
 
             var schema = new DataTable("people");
             schema.Columns.Add("Name");
@@ -72,13 +85,15 @@ namespace ZALRELIN.Tests
             table.Columns.Add("Number", typeof(string));
             table.Columns.Add("Data", typeof(string));
             table.Columns.Add("Skip", typeof(string));
-            table.Rows.Add("5", Convert.ToBase64String(new byte[] { 1, 2 }), "x");
-            table.Rows.Add("6", DBNull.Value, "y");
+            table.Columns.Add("Kind", typeof(long));
+            table.Rows.Add("5", Convert.ToBase64String(new byte[] { 1, 2 }), "x", 1L);
+            table.Rows.Add("6", DBNull.Value, "y", DBNull.Value);
             var list = StaticSerializer.Deserialize<Blob>(table);
             Assert.Equal(2, list.Count);
             Assert.Equal(5, list[0].Number);
             Assert.Equal(new byte[] { 1, 2 }, list[0].Data);
             Assert.Equal("kept", list[0].Skip);
+            Assert.Equal(Kind.Special, list[0].Kind);
             Assert.Null(list[1].Data);
             var blob = (Blob)StaticSerializer.Deserialize(table.Rows[1], typeof(Blob));
             Assert.Equal(6, blob.Number);

@@ -60,6 +60,19 @@ namespace ZALRELIN.Tests
         }
     }
 
+    public class PartList : System.Collections.CollectionBase
+    {
+        public Part this[int index] { get { return (Part)List[index]; } }
+        public int Add(object part) { return List.Add(part); }
+    }
+
+    public class Kit
+    {
+        [XmlArrayItem("part")]
+        public PartList Parts = new PartList();
+        public object Extra;
+    }
+
     public class SettingsDocument
     {
         public Settings Settings { get; set; }
@@ -198,6 +211,14 @@ namespace ZALRELIN.Tests
             Assert.Equal("mine", existing.Secret);
             Assert.Equal(9, existing.Level);
             Assert.Equal("t", existing.Title);
+
+            // A list in an object field, and a typed collection whose XmlArrayItem names no Type.
+            var kit = new Kit { Extra = new List<string> { "e" } };
+            kit.Parts.Add(new Part { Label = "p" });
+            var kitDict = new NSDictionary();
+            serializer.Serialize(kitDict, kit);
+            Assert.Equal(new object[] { "e" }, ((NSArray)kitDict["Extra"]).ToArray());
+            Assert.Equal("p", ((Kit)serializer.Deserialize(kitDict, typeof(Kit))).Parts[0].Label);
         }
 
         [Fact]

@@ -69,7 +69,7 @@ namespace ZALRELIN.Tests
             var objects = new Dictionary<string, object> { { "k", "v" } };
             Assert.Equal(new[] { "v" }, objects.Values.ToArray());
             objects["n"] = 1;
-            Assert.ThrowsAny<Exception>(() => objects.Values.ToArray());
+            Assert.Equal(new[] { "v", "1" }, objects.Values.ToArray());
             Assert.Equal(new[] { 3 }, new Dictionary<int, int> { { 1, 3 } }.Values.ToArray<int, int>());
         }
 

@@ -37,7 +37,7 @@ namespace ZALRELIN.Tests
             Assert.Equal(255, XmlUtils.StrToIntDef("$FF", 7));
             Assert.Equal(-12, XmlUtils.StrToIntDef(" -12 ", 7));
             Assert.Equal(7, XmlUtils.StrToIntDef("x", 7));
-            Assert.Equal(0, XmlUtils.StrToIntDef("0xZZ", 7));
+            Assert.Equal(7, XmlUtils.StrToIntDef("0xZZ", 7));
             Assert.True(XmlUtils.SameText("Ab", "aB"));
         }
 

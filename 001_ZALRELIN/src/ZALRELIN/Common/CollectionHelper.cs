@@ -72,10 +72,11 @@ namespace ZALRELIN.Common
         /// 该数组的长度为所复制的集合的 Count 属性，而非该集合的容量。</returns>
         public static string[] ToArray(this Dictionary<string, object>.ValueCollection This)
         {
-            // CopyTo needs every value to be storable in a string array. A value of any other type
-            // makes the copy throw.
+            // Each value is given as its text; a null value stays null.
             string[] items = new string[This.Count];
-            This.CopyTo(items, 0);
+            int i = 0;
+            foreach (object value in This)
+                items[i++] = null == value ? null : value.ToString();
             return items;
         }
     }

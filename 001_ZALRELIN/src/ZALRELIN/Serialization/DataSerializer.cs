@@ -17,9 +17,8 @@ namespace ZALRELIN.Serialization
 	public sealed class DataSerializer
 	{
 		/// <summary>
-		/// Member-to-column map filled by the Add*Column methods. It is never cleared, so reusing
-		/// one instance for a second table or type makes Dictionary.Add throw on the duplicate
-		/// members.
+		/// Member-to-column map filled by the Add*Column methods. Each table is mapped afresh, so
+		/// one instance serves several tables or types.
 		/// </summary>
 		private Dictionary<MemberInfo, DataColumn> columns = new Dictionary<MemberInfo, DataColumn>();
 
@@ -34,6 +33,7 @@ namespace ZALRELIN.Serialization
 			Type type = typeof(T);
 			FieldInfo[] fieldInfos = type.GetFields(BindingFlags.Public | BindingFlags.Instance);
 			PropertyInfo[] propInfos = type.GetProperties(BindingFlags.Public | BindingFlags.Instance);
+			columns.Clear();
 			AddExistColumns(table, fieldInfos);
 			AddExistColumns(table, propInfos);
 			// T needs a public parameterless constructor. Otherwise constructorInfo is null and
@@ -159,6 +159,7 @@ namespace ZALRELIN.Serialization
 			Type type = typeof(T);
 			FieldInfo[] fieldInfos = type.GetFields(BindingFlags.Public | BindingFlags.Instance);
 			PropertyInfo[] propInfos = type.GetProperties(BindingFlags.Public | BindingFlags.Instance);
+			columns.Clear();
 			AddNewColumns(table, fieldInfos);
 			AddNewColumns(table, propInfos);
 			foreach (object obj in dataList)
@@ -180,6 +181,7 @@ namespace ZALRELIN.Serialization
 				type = originalData.GetType();
 			FieldInfo[] fieldInfos = type.GetFields(BindingFlags.Public | BindingFlags.Instance);
 			PropertyInfo[] propInfos = type.GetProperties(BindingFlags.Public | BindingFlags.Instance);
+			columns.Clear();
 			AddNewColumns(table, fieldInfos);
 			AddNewColumns(table, propInfos);
 			// The row is added before it is filled. For Delete, the row is accepted first, so
@@ -192,7 +194,7 @@ namespace ZALRELIN.Serialization
 					Serialize(type, fieldInfos, propInfos, currentData, row);
 					break;
 				case Device.DataItemState.Delete:
-					Serialize(type, fieldInfos, propInfos, currentData, row);
+					Serialize(type, fieldInfos, propInfos, currentData ?? originalData, row);
 					row.AcceptChanges();
 					row.Delete();
 					break;
@@ -220,6 +222,7 @@ namespace ZALRELIN.Serialization
 			PropertyInfo[] propInfos = type.GetProperties(BindingFlags.Public | BindingFlags.Instance);
 			// Unlike the overload without a table, only members whose columns already exist in the
 			// table are mapped.
+			columns.Clear();
 			AddExistColumns(table, fieldInfos);
 			AddExistColumns(table, propInfos);
 			DataRow row = table.NewRow();
@@ -230,7 +233,7 @@ namespace ZALRELIN.Serialization
 					Serialize(type, fieldInfos, propInfos, currentData, row);
 					break;
 				case Device.DataItemState.Delete:
-					Serialize(type, fieldInfos, propInfos, currentData, row);
+					Serialize(type, fieldInfos, propInfos, currentData ?? originalData, row);
 					row.AcceptChanges();
 					row.Delete();
 					break;
@@ -251,20 +254,20 @@ namespace ZALRELIN.Serialization
 		private void Serialize(Type objType, FieldInfo[] fieldInfos, PropertyInfo[] propInfos, object obj, DataRow row)
 		{
 			// Only mapped members are written, so NonSerialized members and unmatched columns stay
-			// empty.
+			// empty. A null value, as of a nullable member, is written as DBNull.
 			foreach (var kvp in columns)
 			{
 				if (kvp.Key is FieldInfo)
 				{
 					FieldInfo field = kvp.Key as FieldInfo;
 					object value = field.GetValue(obj);
-					row[kvp.Value] = value;
+					row[kvp.Value] = value ?? DBNull.Value;
 				}
 				else if (kvp.Key is PropertyInfo)
 				{
 					PropertyInfo prop = kvp.Key as PropertyInfo;
 					object value = prop.GetValue(obj, null);
-					row[kvp.Value] = value;
+					row[kvp.Value] = value ?? DBNull.Value;
 				}
 			}
 		}
@@ -310,8 +313,9 @@ namespace ZALRELIN.Serialization
 				}
 				var column = table.Columns[columnName];
 				// An existing column with the same name is reused even if its data type differs.
+				// A nullable member gets a column of its underlying type.
 				if (column == null)
-					column = table.Columns.Add(columnName, dataType);
+					column = table.Columns.Add(columnName, Nullable.GetUnderlyingType(dataType) ?? dataType);
 				columns.Add(memberInfo, column);
 			}
 		}

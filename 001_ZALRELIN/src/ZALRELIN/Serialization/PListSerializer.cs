@@ -441,12 +441,12 @@ namespace ZALRELIN.Serialization {
 
 			XmlArrayItemAttribute eleAttribute = (XmlArrayItemAttribute)(System.Attribute.GetCustomAttribute(memberInfo, typeof(XmlArrayItemAttribute), true));
 			
-			// With XmlArrayItem and a public Add(object), the attribute's Type decides the item
+			// With XmlArrayItem naming a Type and a public Add(object), that Type decides the item
 			// type and only dictionary entries are added. The collection is returned from this
 			// branch.
 			if (eleAttribute != null)
 			{
-				if (miAdd != null)
+				if (miAdd != null && eleAttribute.Type != null)
 				{
 					string elementName = eleAttribute.ElementName;
 					Type itemType = eleAttribute.Type;
@@ -803,11 +803,12 @@ namespace ZALRELIN.Serialization {
 			if (fi != null) {
 				try {
 					object value = fi.GetValue(obj);
-					// Enum fields yield the XmlEnum name or the enum value. Generic values and
-					// byte[] pass through, and everything else goes through Convert.ChangeType to
-					// the declared type.
+					// Enum fields yield the XmlEnum name or the enum value. Generic values, byte[]
+					// and values already of the declared type, such as a collection in an interface
+					// field, pass through; everything else goes through Convert.ChangeType to the
+					// declared type.
 					return fi.FieldType.IsEnum ? GetEnumValue(fi.FieldType, value) :
-						(fi.FieldType.IsGenericType == true ? value : (value is byte[] ? value : Convert.ChangeType(value, fi.FieldType)));
+						(fi.FieldType.IsGenericType == true ? value : (value is byte[] || fi.FieldType.IsInstanceOfType(value) ? value : Convert.ChangeType(value, fi.FieldType)));
 				}
 				catch (Exception e) {
 					Trace.WriteLine(e.Message);
@@ -821,7 +822,7 @@ namespace ZALRELIN.Serialization {
 						// Enum properties yield the XmlEnum name or the enum value, as enum
 						// fields do.
 						return pi.PropertyType.IsEnum ? GetEnumValue(pi.PropertyType, value) :
-							(pi.PropertyType.IsGenericType == true ? value : (value is byte[] ? value : Convert.ChangeType(value, pi.PropertyType)));
+							(pi.PropertyType.IsGenericType == true ? value : (value is byte[] || pi.PropertyType.IsInstanceOfType(value) ? value : Convert.ChangeType(value, pi.PropertyType)));
 					}
 					catch (Exception e) {
 						Trace.WriteLine(e.Message);

@@ -31,8 +31,7 @@ namespace ZALRELIN.Serialization
 		/// <returns></returns>
 		public static int StrToIntDef(string str, int nDefault)
 		{
-			// On the hex paths a failed TryParse writes 0 into nResult, so "0xZZ" or "$" returns 0
-			// rather than nDefault; only the decimal path falls back to nDefault.
+			// Text that does not parse, such as "0xZZ" or "$", gives nDefault on every path.
 			Int32 nResult = nDefault;
 			if (!string.IsNullOrEmpty(str))
 			{
@@ -43,14 +42,16 @@ namespace ZALRELIN.Serialization
 					// HexNumber accepts no sign and no prefix, so "0xFFFFFFFF" parses to -1 by
 					// wrapping into Int32, and "0x" followed by one digit is required (length at
 					// least 3).
-					Int32.TryParse(str.Substring(2), System.Globalization.NumberStyles.HexNumber, null, out nResult);
+					if (!Int32.TryParse(str.Substring(2), System.Globalization.NumberStyles.HexNumber, null, out nResult))
+						nResult = nDefault;
 				}
 				// pascal的16进制$ff
 				else if (c == '$')
 				{
 					// Pascal form, for example "$ff" gives 255; a bare "$" is an empty string to
-					// TryParse and yields 0.
-					Int32.TryParse(str.Substring(1), System.Globalization.NumberStyles.HexNumber, null, out nResult);
+					// TryParse and yields nDefault.
+					if (!Int32.TryParse(str.Substring(1), System.Globalization.NumberStyles.HexNumber, null, out nResult))
+						nResult = nDefault;
 				}
 				else
 				{

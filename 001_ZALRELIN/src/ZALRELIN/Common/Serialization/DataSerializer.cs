@@ -104,9 +104,12 @@ namespace ZALRELIN.Common.Serialization
 							}
 						}
 					}
-					// Generic types such as Nullable<int> bypass ChangeType, so the raw cell value
-					// must already match the member type or SetValue throws.
-					if ( fieldInfo.FieldType.IsGenericType == false )
+					// Enums take a name or a number. Generic types such as Nullable<int> bypass
+					// ChangeType, so the raw cell value must already match the member type or
+					// SetValue throws.
+					if ( fieldInfo.FieldType.IsEnum )
+						val = val is string ? Enum.Parse(fieldInfo.FieldType, (string)val) : Enum.ToObject(fieldInfo.FieldType, val);
+					else if ( fieldInfo.FieldType.IsGenericType == false )
 						val = System.Convert.ChangeType(val, fieldInfo.FieldType);
 					
 					fieldInfo.SetValue(obj, val);
@@ -143,7 +146,9 @@ namespace ZALRELIN.Common.Serialization
 							}
 						}
 						
-						if ( propertyInfo.PropertyType.IsGenericType == false )
+						if ( propertyInfo.PropertyType.IsEnum )
+							val = val is string ? Enum.Parse(propertyInfo.PropertyType, (string)val) : Enum.ToObject(propertyInfo.PropertyType, val);
+						else if ( propertyInfo.PropertyType.IsGenericType == false )
 							val = System.Convert.ChangeType(val, propertyInfo.PropertyType);
 						
 						propertyInfo.SetValue(obj, val, null);
