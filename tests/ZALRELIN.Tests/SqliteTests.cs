@@ -44,6 +44,7 @@ namespace ZALRELIN.Tests
                 Assert.False(db.IsTableHasColumn("people", "age"));
                 Assert.Equal("Ann", db.ExecuteScalar("SELECT Name FROM people WHERE Id=@id", new SqliteParameter("@id", 1)));
                 Assert.Equal(1, db.ExecuteGetField("SELECT COUNT(*) FROM people WHERE Name=@n", new SqliteParameter("@n", "Ann")));
+                Assert.Equal(0, db.ExecuteGetField("SELECT MAX(Id) FROM people WHERE Name=@n", new SqliteParameter("@n", "nobody")));
                 Assert.Equal("Ann", db.ExecuteGetField("SELECT Name FROM people"));
                 Assert.Equal("Ann", db.ExecuteDataTable("SELECT * FROM people").Rows[0]["Name"]);
                 Assert.Equal(1, db.ExecuteQuery("SELECT * FROM people").Rows.Count);
@@ -119,6 +120,8 @@ namespace ZALRELIN.Tests
                     open.Rollback();
                 using (SqliteTransaction open = db.Execute(new[] { "DELETE FROM people WHERE Name=@n" }, new[] { new[] { new SqliteParameter("@n", "z") } }))
                     open.Commit();
+                // A failing statement rolls back the ones before it.
+                Assert.ThrowsAny<SqliteException>(() => db.Execute(new[] { "DELETE FROM people", "bad sql" }, null));
                 Assert.Equal("x,x", db.ExecuteGetField("SELECT group_concat(Name) FROM people"));
             }
         }

@@ -116,7 +116,8 @@ namespace ZALRELIN.Common.Data
         /// <summary>
         /// Rebuilds srcDbPath from its exported schema only, so every row is dropped while tables
         /// and indexes stay. Returns 1 when the rebuilt file replaced the source, 0 when the source
-        /// is missing or no copy tool exists, a tool result otherwise, and 0 on an exception.
+        /// is missing or no copy tool exists, the failing tool result otherwise, and 0 on an
+        /// exception.
         /// </summary>
         public int ClearAll(string srcDbPath, string dstDbPath)
         {
@@ -138,13 +139,14 @@ namespace ZALRELIN.Common.Data
                 // A nonzero result from unpacking the tool stops here, before any schema is
                 // exported.
                 if (result != 0) return result;
+                // A copy.db left by an earlier run is removed, so only this run's import is taken.
+                File.Delete(filename);
                 result = copy.SchemaSqlitedb(srcDbPath, sqlFile);
                 if (result == 0)
                     result = copy.ImportSqlScript(sqlFile, filename);
 
-                // The source is replaced whenever copy.db exists, even if the import step reported
-                // an error; a copy.db left by an earlier run would also be taken.
-                if (File.Exists(filename))
+                // The source is replaced only when both steps succeeded.
+                if (result == 0 && File.Exists(filename))
                 {
                     // This instance's connection should be closed before the call, since the file
                     // it points at is deleted and replaced underneath it.
@@ -616,10 +618,9 @@ namespace ZALRELIN.Common.Data
         public Int32 ExecuteGetField(string sql, params SqliteParameter[] p)
         {
             object _i = ExecuteScalar(sql, p);
-            if (_i != null)
+            // A NULL result, such as an aggregate over no rows, gives 0 as no result does.
+            if (_i != null && _i != DBNull.Value)
             {
-                // A DBNull result is not null, so it still reaches Convert.ToInt32, which throws
-                // for DBNull.
                 return Convert.ToInt32(_i);
             }
             return 0;
@@ -817,8 +818,8 @@ namespace ZALRELIN.Common.Data
 
         /// <summary>
         /// Runs the commands inside a transaction and hands it back open; the caller must Commit or
-        /// Rollback and dispose it. If a command throws, the exception leaves with the transaction
-        /// neither committed nor rolled back.
+        /// Rollback and dispose it. If a command throws, the transaction is rolled back and
+        /// disposed before the exception leaves.
         /// </summary>
         public SqliteTransaction Execute(String[] cmdArray, SqliteParameter[][] ps)
         {
@@ -834,17 +835,26 @@ namespace ZALRELIN.Common.Data
                     }
                     SqliteTransaction mytran = connection.BeginTransaction();
                     cmd.Transaction = mytran;
-                    for (int n = 0; n < cmdArray.Length; n++)
+                    try
                     {
-                        if (ps == null)
+                        for (int n = 0; n < cmdArray.Length; n++)
                         {
-                            PrepareCommand(cmd, cmdArray[n], null);
+                            if (ps == null)
+                            {
+                                PrepareCommand(cmd, cmdArray[n], null);
+                            }
+                            else
+                            {
+                                PrepareCommand(cmd, cmdArray[n], ps[n]);
+                            }
+                            int result = cmd.ExecuteNonQuery();
                         }
-                        else
-                        {
-                            PrepareCommand(cmd, cmdArray[n], ps[n]);
-                        }
-                        int result = cmd.ExecuteNonQuery();
+                    }
+                    catch
+                    {
+                        mytran.Rollback();
+                        mytran.Dispose();
+                        throw;
                     }
                     return mytran;
                 }
