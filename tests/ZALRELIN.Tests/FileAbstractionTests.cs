@@ -78,6 +78,7 @@ namespace ZALRELIN.Tests
                     Assert.Equal(5, streamStorage.Length);
                     stream.Position = 5;
                     stream.WriteByte((byte)'!');
+                    Assert.Equal(6, streamStorage.Length);
                     stream.Flush();
                     streamStorage.Refresh();
                     Assert.Equal(6, streamStorage.Length);

@@ -71,12 +71,16 @@ namespace ZALRELIN.Tests
                 Assert.Equal(new[] { dir.File("one/logs/sub/b.txt") }, Directory.GetFiles(dir.File("one"), "*", SearchOption.AllDirectories));
                 Assert.Throws<DirectoryNotFoundException>(() => ZipHelper.ZipDirectory(dir.File("none"), dir.File("x.zip")));
 
-                // A bare archive name and a one-segment relative folder.
+                // A bare archive name and a one-segment relative folder; a bare name unzips in
+                // the current folder.
                 string cwd = Directory.GetCurrentDirectory();
                 Directory.SetCurrentDirectory(dir.Path);
                 try
                 {
                     ZipHelper.ZipDirectory("logs", "bare.zip");
+                    Directory.Delete("logs", true);
+                    ZipHelper.UnZipFile("bare.zip");
+                    Assert.Equal("B", File.ReadAllText("logs/sub/b.txt"));
                 }
                 finally
                 {

@@ -41,13 +41,12 @@ namespace ZALRELIN.Common {
             {
                 throw new FileNotFoundException("The specified file " + FileToZip + " could not be found. Zipping aborderd");
             }
-            // The source stream and the output file are only closed after ZipStream returns. An
-            // exception in between leaves both handles open.
-            FileStream ZipFile = new FileStream(FileToZip, FileMode.Open, FileAccess.Read);
-            FileStream ZipeStream = File.Create(ZipedFile);
-            ZipStream(ZipFile, ZipeStream, Path.GetFileName(FileToZip), compressionLevel, progressEvent);
-            ZipFile.Close();
-            ZipeStream.Close();
+            // Both files are closed also when ZipStream throws.
+            using (FileStream ZipFile = new FileStream(FileToZip, FileMode.Open, FileAccess.Read))
+            using (FileStream ZipeStream = File.Create(ZipedFile))
+            {
+                ZipStream(ZipFile, ZipeStream, Path.GetFileName(FileToZip), compressionLevel, progressEvent);
+            }
         }
 
         /// <summary>
@@ -115,20 +114,22 @@ namespace ZALRELIN.Common {
             if (zipedFilePath != string.Empty && !Directory.Exists(zipedFilePath))
                 Directory.CreateDirectory(zipedFilePath);
             ICSharpCode.SharpZipLib.Checksum.Crc32 crc = new ICSharpCode.SharpZipLib.Checksum.Crc32();
-            Zip.ZipOutputStream OutPutStream = new Zip.ZipOutputStream(File.Create(ZipedFileName));
-            OutPutStream.SetLevel(6);
-            char separator = Path.DirectorySeparatorChar;
-            // Normalises slashes and drops a trailing separator so LastIndexOf finds the parent.
-            // For example, "C:/data/logs/" becomes "C:\data\logs" with the prefix "C:\data\".
-            // Entry names then start with "logs\".
-            SourceDirectory = SourceDirectory.Replace('/', separator).TrimEnd(separator);
-            int sepIdx = SourceDirectory.LastIndexOf(separator);
-            string prefix = SourceDirectory.Substring(0, sepIdx + 1);
-            // The single Crc32 instance is reset for each file, so it cannot be shared across
-            // threads.
-            ZipDirectory(prefix, SourceDirectory, crc, OutPutStream);
-            OutPutStream.Finish();
-            OutPutStream.Close();
+            using (Zip.ZipOutputStream OutPutStream = new Zip.ZipOutputStream(File.Create(ZipedFileName)))
+            {
+                OutPutStream.SetLevel(6);
+                char separator = Path.DirectorySeparatorChar;
+                // Normalises slashes and drops a trailing separator so LastIndexOf finds the parent.
+                // For example, "C:/data/logs/" becomes "C:\data\logs" with the prefix "C:\data\".
+                // Entry names then start with "logs\".
+                SourceDirectory = SourceDirectory.Replace('/', separator).TrimEnd(separator);
+                int sepIdx = SourceDirectory.LastIndexOf(separator);
+                string prefix = SourceDirectory.Substring(0, sepIdx + 1);
+                // The single Crc32 instance is reset for each file, so it cannot be shared across
+                // threads.
+                ZipDirectory(prefix, SourceDirectory, crc, OutPutStream);
+                OutPutStream.Finish();
+                OutPutStream.Close();
+            }
         }
 
         private static void ZipDirectory(string ParentPath, string SourceDirectory, ICSharpCode.SharpZipLib.Checksum.Crc32 crc, Zip.ZipOutputStream OutPutStream)
@@ -151,15 +152,18 @@ namespace ZALRELIN.Common {
         {
             // The whole file is read into memory at once. One Read call is assumed to fill the
             // buffer, and the count it returns is not checked.
-            FileStream fs = File.OpenRead(FilePath);
-            byte[] buffer = new byte[fs.Length];
-            int readed = fs.Read(buffer, 0, buffer.Length);
-            // The entry name is the path with the leading parent prefix removed; the prefix is
-            // empty for a one-segment relative source folder.
-            Zip.ZipEntry entry = new Zip.ZipEntry(FilePath.Substring(ParentPath.Length));
-            entry.DateTime = DateTime.Now;
-            entry.Size = fs.Length;
-            fs.Close();
+            byte[] buffer;
+            Zip.ZipEntry entry;
+            using (FileStream fs = File.OpenRead(FilePath))
+            {
+                buffer = new byte[fs.Length];
+                int readed = fs.Read(buffer, 0, buffer.Length);
+                // The entry name is the path with the leading parent prefix removed; the prefix is
+                // empty for a one-segment relative source folder.
+                entry = new Zip.ZipEntry(FilePath.Substring(ParentPath.Length));
+                entry.DateTime = DateTime.Now;
+                entry.Size = fs.Length;
+            }
             // The CRC and size are set before PutNextEntry so the header carries them.
             crc.Reset();
             crc.Update(buffer);
@@ -173,16 +177,17 @@ namespace ZALRELIN.Common {
         #region 解压文件
 
         /// <summary>
-        /// Extracts next to the archive with no password and no progress. The result is discarded.
+        /// Extracts next to the archive, in the current folder for a bare file name, with no
+        /// password and no progress. The result is discarded.
         /// </summary>
         public static void UnZipFile(string SourceZipFile)
         {
-            bool success = UnZipFile(SourceZipFile, Path.GetDirectoryName(SourceZipFile), null, null);
+            bool success = UnZipFile(SourceZipFile, Path.GetDirectoryName(Path.GetFullPath(SourceZipFile)), null, null);
         }
 
         public static void UnZipFile(string SourceZipFile, ProgressChangedEventHandler progressEvent)
         {
-            bool success = UnZipFile(SourceZipFile, Path.GetDirectoryName(SourceZipFile), null, progressEvent);
+            bool success = UnZipFile(SourceZipFile, Path.GetDirectoryName(Path.GetFullPath(SourceZipFile)), null, progressEvent);
         }
 
         /// <summary>
@@ -217,15 +222,16 @@ namespace ZALRELIN.Common {
                             // directory is created.
                             if (!S.IsNullOrEmpty(fileName))
                             {
-                                FileStream fs = File.Create(Path.Combine(UnZipPath, ent.Name));
-                                while (true)
+                                using (FileStream fs = File.Create(Path.Combine(UnZipPath, ent.Name)))
                                 {
-                                    int readLen = ZipStream.Read(buffer, 0, buffer.Length);
-                                    if (readLen <= 0)
-                                        break;
-                                    fs.Write(buffer, 0, readLen);
+                                    while (true)
+                                    {
+                                        int readLen = ZipStream.Read(buffer, 0, buffer.Length);
+                                        if (readLen <= 0)
+                                            break;
+                                        fs.Write(buffer, 0, readLen);
+                                    }
                                 }
-                                fs.Close();
                             }
                             break;
                         }

@@ -5,15 +5,17 @@ using ZALRELIN.Common;
 namespace ZALRELIN.Device
 {
 	/// <summary>
-	/// Wraps an open FileStream as file storage. Name, times and size come from a FileInfo built
-	/// from the stream's name, not from the stream.
+	/// Wraps an open FileStream as file storage. Name and times come from a FileInfo built from
+	/// the stream's name, the size from the stream.
 	/// </summary>
 	public class FileStreamStorage : StreamStorage, IFileStreamStorage
 	{
 		FileInfo fileInfo;
+		FileStream stream;
 	
 		public FileStreamStorage (FileStream storage,bool owned) : base(storage,owned)
 		{
+			this.stream = storage;
 			// FileInfo caches file data after its first read, so values reflect that snapshot
 			// until Refresh.
 			fileInfo = new FileInfo(storage.Name);
@@ -51,11 +53,12 @@ namespace ZALRELIN.Device
 		}
 
 		/// <summary>
-		/// Reports the whole file size from FileInfo, whatever the stream's current position.
+		/// Reports the whole size of the stream, written and buffered data included, whatever its
+		/// current position.
 		/// </summary>
 		public override long Length {
 			get {
-				return fileInfo.Length;
+				return stream.Length;
 			}
 		}
 
