@@ -48,8 +48,6 @@ namespace ZALRELIN.Tests
                 config.DevConnectErrorSection.SetSerialNumber("0B2", "fail");
                 config.DevConnectOkSection.SetSerialNumber("0C3", "ok");
                 config.DataCollectionSection.IsBeforeCopyToiTunes = true;
-                // The restore time records the moment it is set, whatever value is given.
-                DateTime restored = DateTime.Now.AddSeconds(-1);
                 config.RestoreTime.RestoreiTunesTime = when;
                 IniConfig.saveConfigFile();
 
@@ -83,7 +81,7 @@ namespace ZALRELIN.Tests
                 Assert.Equal("fail", again.DevConnectErrorSection.GetSerialNumber("0B2"));
                 Assert.Equal("ok", again.DevConnectOkSection.GetSerialNumber("0C3"));
                 Assert.True(again.DataCollectionSection.IsBeforeCopyToiTunes);
-                Assert.InRange(again.RestoreTime.RestoreiTunesTime, restored, DateTime.Now);
+                Assert.Equal(when, again.RestoreTime.RestoreiTunesTime);
             }
         }
 

@@ -172,8 +172,10 @@ namespace ZALRELIN.Common
         {
             try
             {
-                ManagementClass sys = new ManagementClass("Win32_SystemEnclosure");
-                foreach (ManagementObject mo in sys.GetInstances())
+                using (ManagementClass sys = new ManagementClass("Win32_SystemEnclosure"))
+                using (ManagementObjectCollection instances = sys.GetInstances())
+                foreach (ManagementObject mo in instances)
+                using (mo)
                 {
                     ushort[] temp = (ushort[])mo["ChassisTypes"];
                     foreach (int t in temp)

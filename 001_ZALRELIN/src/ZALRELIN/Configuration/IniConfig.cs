@@ -53,7 +53,8 @@ namespace ZALRELIN.Configuration
             {
                 using (FileStream fs = new FileStream(fileName, FileMode.Open, FileAccess.ReadWrite, FileShare.Read))
                 {
-                    StreamReader sr = new StreamReader(fs, true);
+                    // A file without a byte order mark is read in the system's ANSI code page.
+                    StreamReader sr = new StreamReader(fs, Encoding.Default, true);
                     // Peek makes the reader detect the byte order mark before CurrentEncoding is
                     // read.
                     int i = sr.Peek();

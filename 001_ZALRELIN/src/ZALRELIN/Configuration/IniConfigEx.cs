@@ -36,7 +36,8 @@ namespace ZALRELIN.Configuration
             {
                 using (FileStream fs = new FileStream(fileName, FileMode.Open, FileAccess.ReadWrite, FileShare.Read))
                 {
-                    StreamReader sr = new StreamReader(fs, true);
+                    // A file without a byte order mark is read in the system's ANSI code page.
+                    StreamReader sr = new StreamReader(fs, Encoding.Default, true);
                     // Peek forces the reader to inspect the byte order mark, so CurrentEncoding
                     // reflects the file rather than the reader's initial guess.
                     int c = sr.Peek();

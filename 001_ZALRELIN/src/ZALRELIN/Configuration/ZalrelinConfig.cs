@@ -1599,7 +1599,7 @@ namespace ZALRELIN.Configuration
                 }
                 set
                 {
-                    base.Config.WriteDateTime(base.Section, "RestoreiTunesDate", DateTime.Now);
+                    base.Config.WriteDateTime(base.Section, "RestoreiTunesDate", value);
                 }
             }
 
@@ -1611,7 +1611,7 @@ namespace ZALRELIN.Configuration
                 }
                 set
                 {
-                    base.Config.WriteDateTime(base.Section, "RestoreiTunesMusicDate", DateTime.Now);
+                    base.Config.WriteDateTime(base.Section, "RestoreiTunesMusicDate", value);
                 }
             }
         }
@@ -1764,7 +1764,7 @@ namespace ZALRELIN.Configuration
             {
                 get
                 {
-                    return "http://download.example/DataBase2013/IpCountry.mapping";
+                    return "https://download.example/DataBase2013/IpCountry.mapping";
                 }
             }
 
@@ -1772,7 +1772,7 @@ namespace ZALRELIN.Configuration
             {
                 get
                 {
-                    return "http://ori-download.example/DataBase2013/GoogleAccount.mapping";
+                    return "https://ori-download.example/DataBase2013/GoogleAccount.mapping";
                 }
             }
 
@@ -2022,7 +2022,7 @@ namespace ZALRELIN.Configuration
             {
                 get
                 {
-                    return "http://download.example/Daemon/AndroidDaemon.apk";
+                    return "https://download.example/Daemon/AndroidDaemon.apk";
                 }
             }
 
@@ -2046,7 +2046,7 @@ namespace ZALRELIN.Configuration
             {
                 get
                 {
-                    return "http://ori-download.example/DataBase2013/DeviceInfo.mapping";
+                    return "https://ori-download.example/DataBase2013/DeviceInfo.mapping";
                 }
             }
 
