@@ -336,7 +336,7 @@ namespace SafeEraser
             // Only a non-empty string is trimmed, which avoids Substring with a negative length.
             if (!string.IsNullOrEmpty (phones)) 
             {
-                phones = phones.Substring (0, phones.Length - 2);
+                phones = phones.Substring (0, phones.Length - "表格::分隔符".Length);
             }
             ci.Phone = phones;//PhoneNumbers
             ci.PhoneCount = obj.PhoneNumbers.Count;
@@ -354,7 +354,7 @@ namespace SafeEraser
             // Only a non-empty string is trimmed, which avoids Substring with a negative length.
             if (!string.IsNullOrEmpty (emailstr)) 
             {
-                emailstr = emailstr.Substring (0, emailstr.Length - 2);
+                emailstr = emailstr.Substring (0, emailstr.Length - "表格::分隔符".Length);
             }
             ci.Email = emailstr;//Emails
             ci.EmailCount = obj.Emails.Count;

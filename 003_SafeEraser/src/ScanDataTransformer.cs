@@ -52,6 +52,9 @@ namespace SafeEraser
 			// Walks SmsItems from the last index down to the first, so MsgItems receives them in
 			// reverse of the source order.
 			for(int i=cnt;i>0;i--){
+				// A new item and address for each SMS, so each entry keeps its own data.
+				message = new MessageItem ();
+				msgAddress = new MsgAddress ();
 				var ismsItem = obj.SmsItems[i-1];
 				message.MsgId = ismsItem.Id;
 				message.ParentId = ismsItem.ThreadId;
@@ -72,6 +75,7 @@ namespace SafeEraser
 
 			var listMsgAddress = obj.Addresses;
 			foreach (var phoneAddress in listMsgAddress) {
+				msgAddress = new MsgAddress ();
 				msgAddress.Phone = phoneAddress.Address;
 				msgAddress.Name = phoneAddress.Name;
 				msgSessionItem.MsgAddresses.Add (msgAddress);
@@ -159,12 +163,12 @@ namespace SafeEraser
 			photoItem.CreateTime = obj.Date;
 			photoItem.Size = obj.Size;
 			// Without a local copy, LocalPath falls back to the RawData folder under the bundle
-			// resource path.
+			// resource path, which is already Contents/Resources.
 			if (!string.IsNullOrEmpty (obj.localPath)) {
 				photoItem.LocalPath = obj.localPath;
 			}
 			else{
-				photoItem.LocalPath = NSBundle.MainBundle.ResourcePath + "/Contents/Resources/RawData/";
+				photoItem.LocalPath = NSBundle.MainBundle.ResourcePath + "/RawData/";
 			}
 			return photoItem;
 		}

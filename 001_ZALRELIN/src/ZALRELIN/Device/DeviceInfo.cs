@@ -137,8 +137,8 @@ namespace ZALRELIN.Device
 
         /// <summary>
         /// Used for a phone reached over the network: it has no USB node id, so Id falls back to
-        /// IMEI and then to ipAddress. Manufacturer is set before Model because the Model setter
-        /// strips a leading Brand or Manufacturer on Android.
+        /// IMEI and then to ipAddress. Manufacturer and the platform are set before Model because
+        /// the Model setter strips a leading Brand or Manufacturer on Android.
         /// </summary>
         public DeviceInfo(string ipAddress, string manufacturer, string model, string IMEI, MobilePlatformID platform)
             : this(string.Empty)
@@ -146,9 +146,9 @@ namespace ZALRELIN.Device
             this.WiFiAddress = ipAddress;
             this.Manufacturer = manufacturer;
             this.Brand = manufacturer;
+            this.OSPlatform = platform;
             this.Model = model;
             this.IMEI = IMEI;
-            this.OSPlatform = platform;
             isUnknown = false;
         }
 
@@ -446,14 +446,13 @@ namespace ZALRELIN.Device
                         string alias = Alias;
                         if (!string.IsNullOrEmpty(model))
                         {
-                            // This prefix test is case-sensitive and runs before the empty check,
-                            // unlike the later checks. That is why the later StartsWith calls
-                            // ignore case.
-                            if (model.StartsWith(brand) && !string.IsNullOrEmpty(brand))
+                            // This prefix test is case-sensitive, unlike the later checks. That is
+                            // why the later StartsWith calls ignore case.
+                            if (!string.IsNullOrEmpty(brand) && model.StartsWith(brand))
                             {
                                 model = model.Substring(brand.Length).Trim();
                             }
-                            else if (model.StartsWith(manufacturer) && !string.IsNullOrEmpty(manufacturer))
+                            else if (!string.IsNullOrEmpty(manufacturer) && model.StartsWith(manufacturer))
                             {
                                 model = model.Substring(manufacturer.Length).Trim();
                             }
@@ -530,7 +529,7 @@ namespace ZALRELIN.Device
                     {
                         ZalrelinConfig.AppConfig.DeviceNames.SetDeviceName(deviceNode.Id, value);
                     }
-                    if (deviceNode.Id != IMEI)
+                    if (!string.IsNullOrEmpty(IMEI) && deviceNode.Id != IMEI)
                     {
                         ZalrelinConfig.AppConfig.DeviceNames.SetDeviceName(IMEI, value);
                     }
@@ -582,11 +581,11 @@ namespace ZALRELIN.Device
                     string manufacturer = Manufacturer;
                     if (!string.IsNullOrEmpty(model))
                     {
-                        if (model.StartsWith(brand))
+                        if (!string.IsNullOrEmpty(brand) && model.StartsWith(brand))
                         {
                             model = model.Substring(brand.Length).Trim();
                         }
-                        else if (model.StartsWith(manufacturer))
+                        else if (!string.IsNullOrEmpty(manufacturer) && model.StartsWith(manufacturer))
                         {
                             model = model.Substring(manufacturer.Length).Trim();
                         }

@@ -72,14 +72,16 @@ namespace ZALRELIN.Device
             this.protId = protId;
         }
         /// <summary>
-        /// VID and PID are parsed as decimal with int.Parse; a value that is not digits throws. An
-        /// empty id clears serial, driver key and path but leaves VID, PID and the class triple as
-        /// they were.
+        /// VID and PID are parsed as decimal with int.Parse; a value that is not digits throws.
+        /// Driver key and path are cleared, so they are read again for the current id. An empty id
+        /// also clears the serial but leaves VID, PID and the class triple as they were.
         /// </summary>
         private void Load()
         {
             if (!string.IsNullOrEmpty(id))
             {
+                driverKey = string.Empty;
+                path = string.Empty;
                 serialNumber = DeviceHelper.GetSerialNumber(id);
                 if(DeviceHelper.GetVid(id) != string.Empty){
                     vid = int.Parse(DeviceHelper.GetVid(id));
@@ -98,9 +100,7 @@ namespace ZALRELIN.Device
         }
 
         /// <summary>
-        /// Equality is case-insensitive on the id when this id is non-empty. GetHashCode, however,
-        /// uses the case-sensitive string hash, so ids that differ only in case compare equal but
-        /// can hash differently.
+        /// Equality is case-insensitive on the id when this id is non-empty, and so is the hash.
         /// </summary>
         public override bool Equals(object obj)
         {
@@ -118,7 +118,7 @@ namespace ZALRELIN.Device
         {
             if (!string.IsNullOrEmpty(this.id))
             {
-                return this.id.GetHashCode();
+                return StringComparer.OrdinalIgnoreCase.GetHashCode(this.id);
             }
             return base.GetHashCode();
         }
@@ -370,9 +370,9 @@ namespace ZALRELIN.Device
                         DeviceHelper.DeviceInfoData deviceInfoData;
                         while (DeviceHelper.SetupEnumNextDevice(deviceInfoSet, out deviceInfoData))
                         {
-                            if (deviceInfoData.InstanceId != this.id)
+                            if (deviceInfoData.InstanceId == this.id)
                             {
-                                return false;
+                                continue;
                             }
                             if (IsSame(deviceInfoData.InstanceId))
                             {

@@ -141,12 +141,12 @@ namespace ZALRELIN.Device
             }
         }
 
-        /// <summary>
-        /// Unlike the other members, this copies without taking the lock.
-        /// </summary>
         public IDeviceNodeInfo[] ToArray()
         {
-            return items.ToArray();
+            lock (SyncRoot)
+            {
+                return items.ToArray();
+            }
         }
 
         public int Count

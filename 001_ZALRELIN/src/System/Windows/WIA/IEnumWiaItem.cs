@@ -20,7 +20,7 @@ namespace System.Windows.WIA
 		/// </summary>
 		[MethodImpl (MethodImplOptions.PreserveSig)]
 		void Reset ();
-		IWiaItem Clone ();
+		IEnumWiaItem Clone ();
 		int GetCount ();
 	}
 	

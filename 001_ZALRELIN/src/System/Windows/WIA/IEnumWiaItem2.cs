@@ -19,7 +19,7 @@ namespace System.Windows.WIA
         /// </summary>
         [MethodImplAttribute(MethodImplOptions.PreserveSig)]
         void Reset();
-        IWiaItem2 Clone();
+        IEnumWiaItem2 Clone();
         int GetCount();
     }
 

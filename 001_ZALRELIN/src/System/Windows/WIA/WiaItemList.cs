@@ -37,9 +37,8 @@ namespace System.Windows.WIA
 						var oldItems = new Dictionary<string, WiaItem>();
 						foreach (WiaItem item in items)
 						{
-							// Add throws on a duplicate name; the empty catch below then leaves
-							// the list as it was before the refresh.
-							oldItems.Add(item.ItemName, item);
+							// Of two items with one name, the later wrapper is kept for reuse.
+							oldItems[item.ItemName] = item;
 						}
 
 						items.Clear();
