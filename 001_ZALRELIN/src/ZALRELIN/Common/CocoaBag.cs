@@ -14,36 +14,24 @@ namespace ZALRELIN.Common
 
 		public static string RemovingPercentEncoding(string txt)
 		{
-			bool flag = CocoaBag.urlCoder != null;
-			string result;
-			if (flag)
+			if (CocoaBag.urlCoder != null)
 			{
-				result = CocoaBag.urlCoder.RemovingPercentEncoding(txt);
+				return CocoaBag.urlCoder.RemovingPercentEncoding(txt);
 			}
-			else
-			{
-				// Null rather than the input when no coder is registered, so callers must check
-				// for it.
-				result = null;
-			}
-			return result;
+			// Null rather than the input when no coder is registered, so callers must check
+			// for it.
+			return null;
 		}
 
 		public static string AddingPercentEncoding(string txt)
 		{
-			bool flag = CocoaBag.urlCoder != null;
-			string result;
-			if (flag)
+			if (CocoaBag.urlCoder != null)
 			{
-				result = CocoaBag.urlCoder.AddingPercentEncoding(txt);
+				return CocoaBag.urlCoder.AddingPercentEncoding(txt);
 			}
-			else
-			{
-				// As with decoding, there is no fallback, and null comes back when no coder is
-				// set.
-				result = null;
-			}
-			return result;
+			// As with decoding, there is no fallback, and null comes back when no coder is
+			// set.
+			return null;
 		}
 	}
 }

@@ -19,18 +19,12 @@ namespace ZALRELIN.Common
 			// Filled with the current UTC time first because an out value must be set before
 			// returning, even on failure.
 			utcTime = DateTime.UtcNow;
-			bool flag = TimeZoneConvert.converter != null;
-			bool result;
-			if (flag)
+			if (TimeZoneConvert.converter != null)
 			{
-				result = TimeZoneConvert.converter.ConvertTimeToUTC(time, timezone, out utcTime);
+				return TimeZoneConvert.converter.ConvertTimeToUTC(time, timezone, out utcTime);
 			}
-			else
-			{
-				// With no converter registered, the call always fails.
-				result = false;
-			}
-			return result;
+			// With no converter registered, the call always fails.
+			return false;
 		}
 	}
 }

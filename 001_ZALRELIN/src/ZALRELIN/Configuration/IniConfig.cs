@@ -160,15 +160,15 @@ namespace ZALRELIN.Configuration
             {
                 return defaultValue;
             }
-            bool flag = defaultValue;
-            int num;
+            bool value;
+            int number;
             // Accepts "true"/"false" or an integer, non-zero meaning true; any other text yields
             // false, since the failed TryParse already overwrote the default.
-            if (!bool.TryParse(str, out flag) && Int32.TryParse(str, out num))
+            if (!bool.TryParse(str, out value) && Int32.TryParse(str, out number))
             {
-                flag = num != 0;
+                value = number != 0;
             }
-            return flag;
+            return value;
         }
 
         public int ReadInt(string section, string key, int defaultValue)

@@ -2949,12 +2949,12 @@ namespace ZALRELIN.Configuration
             public bool AddSite(string siteName, string siteUrl)
             {
                 this.LoadSites();
-                bool flag = this.sites.ContainsKey(siteName);
-                if (!flag)
+                bool exists = this.sites.ContainsKey(siteName);
+                if (!exists)
                 {
                     this.WriteValue(siteName, siteUrl);
                 }
-                return !flag;
+                return !exists;
             }
 
             public void DeleteSite(string siteName)
@@ -3048,7 +3048,7 @@ namespace ZALRELIN.Configuration
             {
                 if (this.maxKeyId < 0)
                 {
-                    int num = this.InitMaxKeyId();
+                    this.InitMaxKeyId();
                 }
                 this.maxKeyId++;
                 this.WriteValue(this.maxKeyId.ToString(), siteUrl);
@@ -3082,10 +3082,10 @@ namespace ZALRELIN.Configuration
                 string[] strArray = base.Config.ReadSectionNames(base.Section);
                 foreach (string str in strArray)
                 {
-                    int num2;
-                    if ((int.TryParse(str, out num2) && (num2 > this.maxKeyId)))
+                    int keyId;
+                    if (int.TryParse(str, out keyId) && keyId > this.maxKeyId)
                     {
-                        this.maxKeyId = num2;
+                        this.maxKeyId = keyId;
                     }
                 }
                 if (this.maxKeyId < 0)
@@ -3121,12 +3121,12 @@ namespace ZALRELIN.Configuration
             public bool AddDevice(string deviceId, string account)
             {
                 this.Load();
-                bool flag = this.ids.ContainsKey(deviceId);
-                if (!flag)
+                bool exists = this.ids.ContainsKey(deviceId);
+                if (!exists)
                 {
                     base.WriteValue(deviceId, account);
                 }
-                return !flag;
+                return !exists;
             }
 
             public void DeleteDevice(string account)

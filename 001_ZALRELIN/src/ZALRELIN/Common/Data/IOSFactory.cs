@@ -26,46 +26,35 @@ namespace ZALRELIN.Common.Data
 		public static object CreateObject(Type type)
 		{
 			Console.WriteLine("Mono:CreateObject");
-			bool flag = IOSFactory.guid2InterfaceTable.ContainsKey(type);
-			object result;
-			if (flag)
+			if (IOSFactory.guid2InterfaceTable.ContainsKey(type))
 			{
 				object obj;
 				// A status of 0 from the native create counts as success; any other code yields
 				// null.
-				bool flag2 = IOSFactory.CreateMobileDevMgr((string)IOSFactory.guid2InterfaceTable[type], out obj) == 0;
-				if (flag2)
+				if (IOSFactory.CreateMobileDevMgr((string)IOSFactory.guid2InterfaceTable[type], out obj) == 0)
 				{
-					result = obj;
-					return result;
+					return obj;
 				}
 			}
-			result = null;
-			return result;
+			return null;
 		}
 
 		public static IntPtr CreateObjectPtr(Type type)
 		{
-			bool flag = IOSFactory.guid2InterfaceTable.ContainsKey(type);
-			IntPtr result;
-			if (flag)
+			if (IOSFactory.guid2InterfaceTable.ContainsKey(type))
 			{
-				IntPtr intPtr;
-				bool flag2 = IOSFactory.CreateMobileDevMgrPtr((string)IOSFactory.guid2InterfaceTable[type], out intPtr) == 0;
-				if (flag2)
+				IntPtr handle;
+				if (IOSFactory.CreateMobileDevMgrPtr((string)IOSFactory.guid2InterfaceTable[type], out handle) == 0)
 				{
-					result = intPtr;
-					return result;
+					return handle;
 				}
 			}
-			result = IntPtr.Zero;
-			return result;
+			return IntPtr.Zero;
 		}
 
 		public static void ReleaseObj(Type type, IntPtr handle)
 		{
-			bool flag = IOSFactory.guid2InterfaceTable.ContainsKey(type);
-			if (flag)
+			if (IOSFactory.guid2InterfaceTable.ContainsKey(type))
 			{
 				IOSFactory.ReleaseObj((string)IOSFactory.guid2InterfaceTable[type], handle);
 			}
@@ -80,17 +69,16 @@ namespace ZALRELIN.Common.Data
 		private static int CreateMobileDevMgr(string cid, out object obj)
 		{
 			Console.WriteLine("Mono:CreateMobileDevMgr");
-			IntPtr intPtr;
-			int num = IOSFactory.CreateMobileDevMgr(cid, out intPtr);
+			IntPtr handle;
+			int status = IOSFactory.CreateMobileDevMgr(cid, out handle);
 			// Wraps the raw pointer as a COM object, and only when creation succeeded.
-			obj = ((num == 0) ? Marshal.GetObjectForIUnknown(intPtr) : null);
-			return num;
+			obj = status == 0 ? Marshal.GetObjectForIUnknown(handle) : null;
+			return status;
 		}
 
 		private static int CreateMobileDevMgrPtr(string cid, out IntPtr obj)
 		{
-			int result = IOSFactory.CreateMobileDevMgr(cid, out obj);
-			return result;
+			return IOSFactory.CreateMobileDevMgr(cid, out obj);
 		}
 	}
 }
