@@ -39,10 +39,10 @@ namespace ZALRELIN.Common
 				separator = string.Empty;
 			}
 			StringBuilder stringBuilder = new StringBuilder();
-			string obj = values[0].ToString();
-			if (obj != null)
+			string text = values[0].ToString();
+			if (text != null)
 			{
-				stringBuilder.Append(obj);
+				stringBuilder.Append(text);
 			}
 			for (int i = 1; i < values.Length; i++)
 			{
@@ -51,10 +51,10 @@ namespace ZALRELIN.Common
 				stringBuilder.Append(separator);
 				if (values[i] != null)
 				{
-					obj = values[i].ToString();
-					if (obj != null)
+					text = values[i].ToString();
+					if (text != null)
 					{
-						stringBuilder.Append(obj);
+						stringBuilder.Append(text);
 					}
 				}
 			}
@@ -82,10 +82,10 @@ namespace ZALRELIN.Common
 				StringBuilder stringBuilder = new StringBuilder();
 				if (enumerator.Current != null)
 				{
-					string obj = enumerator.Current.ToString();
-					if (obj != null)
+					string text = enumerator.Current.ToString();
+					if (text != null)
 					{
-						stringBuilder.Append(obj);
+						stringBuilder.Append(text);
 					}
 				}
 				while (enumerator.MoveNext())
@@ -93,10 +93,10 @@ namespace ZALRELIN.Common
 					stringBuilder.Append(separator);
 					if (enumerator.Current != null)
 					{
-						string obj = enumerator.Current.ToString();
-						if (obj != null)
+						string text = enumerator.Current.ToString();
+						if (text != null)
 						{
-							stringBuilder.Append(obj);
+							stringBuilder.Append(text);
 						}
 					}
 				}

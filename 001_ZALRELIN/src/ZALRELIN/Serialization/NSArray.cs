@@ -85,10 +85,10 @@ namespace ZALRELIN.Serialization
 
 		public void SaveToXml(XmlElement Node)
 		{
-			foreach (object obj2 in this)
+			foreach (object item in this)
 			{
 				// ObjectToNode appends the node to Node, so the returned value is not needed.
-				XmlElement node = NSPropertyList.ObjectToNode(Node, obj2);
+				NSPropertyList.ObjectToNode(Node, item);
 			}
 		}
 

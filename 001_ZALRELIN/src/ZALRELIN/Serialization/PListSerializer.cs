@@ -70,8 +70,8 @@ namespace ZALRELIN.Serialization {
 		public void Deserialize(NSDictionary Node, object obj, Type objType) {
 			FieldInfo[] fiArr = objType.GetFields(BindingFlags.Instance | BindingFlags.Public);
 			PropertyInfo[] propInfoArr = objType.GetProperties(BindingFlags.Instance | BindingFlags.Public);
-			Deserialize(Node, obj, (fiArr as MemberInfo[]));
-			Deserialize(Node, obj, (propInfoArr as MemberInfo[]));
+			Deserialize(Node, obj, fiArr);
+			Deserialize(Node, obj, propInfoArr);
 			// The callback runs after both fields and properties are filled, so it sees the
 			// complete object and gets the source dictionary as its argument.
 			IDeserializationCallback deserializationCallback = obj as IDeserializationCallback;
@@ -281,21 +281,20 @@ namespace ZALRELIN.Serialization {
 			}
 			// The element name comes from XmlElement, then XmlArray, then the member name.
 			// GetChildNode matches it without regard to case.
-			object obj2 = GetChildNode(Node, elementName);
-			NSArray childEleList = obj2 as NSArray;
+			object childNode = GetChildNode(Node, elementName);
+			NSArray childEleList = childNode as NSArray;
 			// Clearing the name makes DeserializeArray take the item type and name from
 			// XmlArrayItem instead of reusing the container name.
 			elementName = string.Empty;
 			if (childEleList != null) {
-				object childObjs = null;
-				childObjs = DeserializeArray(childEleList, memberInfo, childType, elementName);
+				object childObjs = DeserializeArray(childEleList, memberInfo, childType, elementName);
 				SetMemberValue(memberInfo, obj, childObjs);
 			}
-			else if (obj2 is string) {
-				SetMemberValue(memberInfo, obj, Convert.FromBase64String(obj2 as String));
+			else if (childNode is string) {
+				SetMemberValue(memberInfo, obj, Convert.FromBase64String((string)childNode));
 			}
-			else if (obj2 != null) {
-				SetMemberValue(memberInfo, obj, obj2);
+			else if (childNode != null) {
+				SetMemberValue(memberInfo, obj, childNode);
 			}
 		}
 		/// <summary>
@@ -311,18 +310,18 @@ namespace ZALRELIN.Serialization {
 			if (string.IsNullOrEmpty(elementName)) {
 				elementName = memberInfo.Name;
 			}
-			object obj2 = GetChildNode(Node, elementName);
-			NSDictionary childEle = obj2 as NSDictionary;
+			object childNode = GetChildNode(Node, elementName);
+			NSDictionary childEle = childNode as NSDictionary;
 			if (childEle != null) {
 				object childObj = DeserializeChildObject(childEle, memberInfo, childType);
 				SetMemberValue(memberInfo, obj, childObj);
 			}
-			else if (obj2 is NSArray){
-				object childObj = DeserializeChildObject(obj2, memberInfo, childType);
+			else if (childNode is NSArray){
+				object childObj = DeserializeChildObject(childNode, memberInfo, childType);
 				SetMemberValue(memberInfo, obj, childObj);
 			}
-			else if (obj2 != null) {
-				SetMemberValue(memberInfo, obj, obj2);
+			else if (childNode != null) {
+				SetMemberValue(memberInfo, obj, childNode);
 			}
 		}
 		private object DeserializeChildObject(object childEle, MemberInfo memberInfo, Type childType){
@@ -772,8 +771,8 @@ namespace ZALRELIN.Serialization {
 			FieldInfo[] fiArr = objType.GetFields(BindingFlags.Instance | BindingFlags.Public);
 			PropertyInfo[] propInfoArr = objType.GetProperties(BindingFlags.Instance | BindingFlags.Public);
 
-			Serialize(Node, obj, (fiArr as MemberInfo[]));
-			Serialize(Node, obj, (propInfoArr as MemberInfo[]));
+			Serialize(Node, obj, fiArr);
+			Serialize(Node, obj, propInfoArr);
 		}
 
 	
@@ -862,8 +861,8 @@ namespace ZALRELIN.Serialization {
 		{			 
 			FieldInfo[] fiArr = objType.GetFields(BindingFlags.Instance | BindingFlags.Public);
 			PropertyInfo[] propInfoArr = objType.GetProperties(BindingFlags.Instance | BindingFlags.Public);
-			Serialize(Node, newObj, oldObj, (fiArr as MemberInfo[]));
-			Serialize(Node, newObj, oldObj, (propInfoArr as MemberInfo[]));
+			Serialize(Node, newObj, oldObj, fiArr);
+			Serialize(Node, newObj, oldObj, propInfoArr);
 		}
 		private void Serialize(NSDictionary Node, object newObj, object oldObj, MemberInfo[] memberInfos)
 		{
