@@ -135,17 +135,17 @@ namespace ZALRELIN.Device
                 {
                     if (this.taskQueue.Count > 0)
                     {
-                        ISchedulableAsyncTask[] wileList = this.taskQueue.ToArray();
+                        ISchedulableAsyncTask[] waitingList = this.taskQueue.ToArray();
                         this.taskQueue.Clear();
-                        foreach (ISchedulableAsyncTask item in wileList)
+                        foreach (ISchedulableAsyncTask item in waitingList)
                         {
-                            if ((object)item != (object)task)
+                            if (item != task)
                             {
                                 this.taskQueue.Enqueue(item);
                             }
                         }
                         // True when at least one entry was dropped.
-                        removed = wileList.Length > this.taskQueue.Count;
+                        removed = waitingList.Length > this.taskQueue.Count;
                     }
                 }
             }
@@ -200,7 +200,7 @@ namespace ZALRELIN.Device
                     {
                         if (this.taskQueue == null)
                             this.taskQueue = new Queue<ISchedulableAsyncTask>();
-                        if ((object)task != null)
+                        if (task != null)
                         {
                             if (!this.taskQueue.Contains(task))
                             {
@@ -254,7 +254,7 @@ namespace ZALRELIN.Device
                             break;
                         }
                         // Cancelled tasks are dequeued and dropped without taking a slot.
-                        if ((object)task != null && !task.IsCancelled)
+                        if (task != null && !task.IsCancelled)
                         {                            
                             this.workingTasks.Add(task);
                             int result = Interlocked.Increment(ref this.workingTaskCount);

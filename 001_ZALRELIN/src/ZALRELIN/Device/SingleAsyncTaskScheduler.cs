@@ -101,16 +101,16 @@ namespace ZALRELIN.Device
                 {
                     if (this.taskQueue.Count > 0)
                     {
-                        ISchedulableAsyncTask[] wileList = this.taskQueue.ToArray();
+                        ISchedulableAsyncTask[] waitingList = this.taskQueue.ToArray();
                         this.taskQueue.Clear();
-                        foreach (ISchedulableAsyncTask item in wileList)
+                        foreach (ISchedulableAsyncTask item in waitingList)
                         {
-                            if ((object)item != (object)task)
+                            if (item != task)
                             {
                                 this.taskQueue.Enqueue(item);
                             }
                         }
-                        removed = wileList.Length > this.taskQueue.Count;
+                        removed = waitingList.Length > this.taskQueue.Count;
                     }
                 }
             }
@@ -179,7 +179,7 @@ namespace ZALRELIN.Device
                 {
                     if (this.taskQueue == null)
                         this.taskQueue = new Queue<ISchedulableAsyncTask>();
-                    if ((object)item != null)
+                    if (item != null)
                     {
                         if (!this.taskQueue.Contains(item))
                         {
@@ -235,7 +235,7 @@ namespace ZALRELIN.Device
                         }
                     }
 
-                    if ((object)task != null && !task.IsCancelled)
+                    if (task != null && !task.IsCancelled)
                     {
                         this.workingTask = task;
                         // Each task is started synchronously, which is what keeps this scheduler

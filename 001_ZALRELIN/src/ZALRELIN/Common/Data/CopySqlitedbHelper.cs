@@ -13,8 +13,7 @@ namespace ZALRELIN.Common.Data
 			ICopySqlitedb iCopysqlitedb = new ICopySqlitedb();
 			// A constructor never yields null, so this branch cannot run; a failed native create
 			// shows up as a zero handle instead.
-			bool flag = iCopysqlitedb == null;
-			if (flag)
+			if (iCopysqlitedb == null)
 			{
 				Loger.WriteLine("CreateCopySqlitedb failed! ICopySqlitedb is null", LogLevel.Error);
 				throw new InvalidOperationException();
