@@ -44,8 +44,7 @@ namespace SafeEraser
 				group = true;
 			}
 
-			var message = new MessageItem ();
-			var msgAddress = new MsgAddress ();
+			MsgAddress msgAddress;
 
 			/**计算消息数目*/
 			var cnt = obj.SmsItems.Count;
@@ -53,7 +52,7 @@ namespace SafeEraser
 			// reverse of the source order.
 			for(int i=cnt;i>0;i--){
 				// A new item and address for each SMS, so each entry keeps its own data.
-				message = new MessageItem ();
+				var message = new MessageItem ();
 				msgAddress = new MsgAddress ();
 				var ismsItem = obj.SmsItems[i-1];
 				message.MsgId = ismsItem.Id;
