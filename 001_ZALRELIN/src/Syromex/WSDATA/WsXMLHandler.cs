@@ -58,7 +58,7 @@ namespace Syromex.WSDATA
             // InnerText is escaped by XmlDocument when written out, so the value goes in as it is.
             objNode.nodeRoot.InnerText = nodeValue;
 
-            XmlNode xmlnodeNew = (XmlNode)(nodeRoot.AppendChild(objNode.nodeRoot));
+            nodeRoot.AppendChild(objNode.nodeRoot);
 
             return objNode;
         }
@@ -86,9 +86,9 @@ namespace Syromex.WSDATA
             // "%z" yields the hour offset of the local machine, e.g. "+8" or "-5", not the offset
             // stored in dTime.
             zone.InnerText = dTime.ToString("%z");
-            XmlNode xmlnodezone = xmlRoot.AppendChild(zone);
+            xmlRoot.AppendChild(zone);
 
-            XmlNode xmlnodeNew = (XmlNode)(nodeRoot.AppendChild(xmlRoot));
+            nodeRoot.AppendChild(xmlRoot);
         }
 
         /// <summary>
@@ -98,7 +98,7 @@ namespace Syromex.WSDATA
         {
             if (doc == null || nodeRoot == null || nodeObject == null) return null;
 
-            XmlNode xmlnodeNew = (XmlNode)(nodeRoot.AppendChild(nodeObject.nodeRoot));
+            nodeRoot.AppendChild(nodeObject.nodeRoot);
             return nodeObject;
         }
 
@@ -117,10 +117,10 @@ namespace Syromex.WSDATA
         public WSDataUnit(String messageNode)
         {
             XmlDeclaration xmldecl = doc.CreateXmlDeclaration("1.0", "UTF-8", null);
-            XmlNode xmlnode = (XmlNode)doc.AppendChild((XmlNode)xmldecl);
+            doc.AppendChild(xmldecl);
 
             nodeRoot = doc.CreateElement(messageNode);
-            XmlNode xmlnoderoot = (XmlNode)doc.AppendChild(nodeRoot);
+            doc.AppendChild(nodeRoot);
         }
 
         /// <summary>
@@ -163,7 +163,7 @@ namespace Syromex.WSDATA
             objNode.doc = doc;
             objNode.nodeRoot = doc.CreateElement(nodeName);
             objNode.nodeRoot.InnerText = nodeValue;
-            XmlNode xmlnodeNew = (XmlNode)(nodeRoot.AppendChild(objNode.nodeRoot));
+            nodeRoot.AppendChild(objNode.nodeRoot);
 
             return objNode;
 
@@ -181,13 +181,13 @@ namespace Syromex.WSDATA
             String sTimeStamp = Convert.ToString(Math.Floor(ts.TotalSeconds));
             XmlElement stamp = doc.CreateElement("time");
             stamp.InnerText = sTimeStamp;
-            XmlNode xmlnodeStamp = xmlRoot.AppendChild(stamp);
+            xmlRoot.AppendChild(stamp);
 
             XmlElement zone = doc.CreateElement("zone");
             zone.InnerText = dTime.ToString("%z");
-            XmlNode xmlnodezone = xmlRoot.AppendChild(zone);
+            xmlRoot.AppendChild(zone);
 
-            XmlNode xmlnodeNew = (XmlNode)(nodeRoot.AppendChild(xmlRoot));
+            nodeRoot.AppendChild(xmlRoot);
         }
 
         public WSDataObject Append(WSDataObject nodeObject)
@@ -197,7 +197,7 @@ namespace Syromex.WSDATA
                 return null;
             }
 
-            XmlNode xmlnodeNew = (XmlNode)(nodeRoot.AppendChild(nodeObject.nodeRoot));
+            nodeRoot.AppendChild(nodeObject.nodeRoot);
             return nodeObject;
         }
 

@@ -89,7 +89,7 @@ namespace ZALRELIN.Device
                 if(DeviceHelper.GetPid(id) != string.Empty){
                     pid = int.Parse(DeviceHelper.GetPid(id));
                 }
-               bool flag = DeviceHelper.GetDeviceNodeCompatibleds(id, out classId, out subClassId, out protId);
+               DeviceHelper.GetDeviceNodeCompatibleds(id, out classId, out subClassId, out protId);
             }
             else
             {

@@ -167,7 +167,7 @@ namespace ZALRELIN.Serialization
 			{
 				result = ParentNode.OwnerDocument.CreateElement(childNodeName);
 			}
-			XmlNode _ = ParentNode.AppendChild(result);
+			ParentNode.AppendChild(result);
 			return result;
 		}
 
