@@ -89,8 +89,8 @@ namespace System
 		
 		public static string ToWasString (this DateTime This)
 		{
-			var dt1 = This.ToUniversalTime ();
-			return dt1.ToString (StandartFormatString, CultureInfo.InvariantCulture);
+			var utc = This.ToUniversalTime ();
+			return utc.ToString (StandartFormatString, CultureInfo.InvariantCulture);
 		}
 		
 		public static DateTime DateTimeFromEpoch (long epoch)
@@ -224,8 +224,8 @@ namespace System
 				return 0.0;
 			}
 			try {
-				var dt1 = This.ToUniversalTime ();
-				return dt1.Subtract (date1904).TotalSeconds;
+				var utc = This.ToUniversalTime ();
+				return utc.Subtract (date1904).TotalSeconds;
 			} catch (Exception e) {
 				Loger.WriteLine (string.Format ("DateTime To 1904  Convert Exception :{0} input:{1}", e.ToString (), This), LogLevel.Error);
 				return 0.0;
@@ -238,8 +238,8 @@ namespace System
 				return 0.0;
 			}
 			try {
-				var dt1 = time.ToUniversalTime ();
-				return dt1.Subtract (date1970).TotalSeconds;
+				var utc = time.ToUniversalTime ();
+				return utc.Subtract (date1970).TotalSeconds;
 			} catch (Exception e) {
 				Loger.WriteLine (string.Format ("DateTime To 1970 Convert Exception :{0} input:{1}", e.ToString (), time), LogLevel.Error);
 				return 0.0;
@@ -256,8 +256,8 @@ namespace System
 				return 0.0;
 			}
 			try {
-				var dt1 = time.ToUniversalTime ();
-				return dt1.Subtract (date1970).TotalMilliseconds;
+				var utc = time.ToUniversalTime ();
+				return utc.Subtract (date1970).TotalMilliseconds;
 			} catch (Exception e) {
 				Loger.WriteLine (string.Format ("DateTime To 1970 M Convert Exception :{0} input:{1}", e.ToString (), time), LogLevel.Error);
 				return 0.0;
@@ -272,8 +272,8 @@ namespace System
 					return 0.0;
 				}
 			
-				DateTime dt1 = This.ToUniversalTime ();
-				return dt1.Subtract (date2001).TotalSeconds;
+				DateTime utc = This.ToUniversalTime ();
+				return utc.Subtract (date2001).TotalSeconds;
 			} catch (Exception e) {
 				Loger.WriteLine (string.Format ("DateTime To 2001 Convert Exception :{0} input:{1}", e.Message, This), LogLevel.Error);
 				return 0.0;

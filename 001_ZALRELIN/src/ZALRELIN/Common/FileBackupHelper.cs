@@ -66,13 +66,13 @@ namespace ZALRELIN.Common
 		{
 			try
 			{
-				System.IO.FileInfo file1 = new FileInfo(sourcePath);
-				if (file1.Exists)
+				FileInfo sourceFile = new FileInfo(sourcePath);
+				if (sourceFile.Exists)
 				{
 					// Overwrites any earlier backup. A missing source returns false without
 					// logging.
-					FileInfo file2 = file1.CopyTo(backupPath, true);
-					return file2.Exists;
+					FileInfo backupFile = sourceFile.CopyTo(backupPath, true);
+					return backupFile.Exists;
 				}
 			}
 			catch (Exception ex)
@@ -90,14 +90,14 @@ namespace ZALRELIN.Common
 		{
 			try
 			{
-				System.IO.FileInfo file1 = new FileInfo(backupPath);
-				if (file1.Exists)
+				FileInfo backupFile = new FileInfo(backupPath);
+				if (backupFile.Exists)
 				{
 					// Replace moves the backup over the source, so the backup file no longer
 					// exists afterwards. The source must exist or Replace throws, and that
 					// exception is logged here.
-					FileInfo file2 = file1.Replace(sourcePath, null);
-					return file2.Exists;
+					FileInfo sourceFile = backupFile.Replace(sourcePath, null);
+					return sourceFile.Exists;
 				}
 			}
 			catch (Exception ex)

@@ -428,12 +428,12 @@ namespace ZALRELIN.Common {
             if (File.Exists(targetExe))
             {
                 // Program Files路径含有空格 导致路径截断问题 ，需要进行编码处理规避
-                string a1 = "\"" + Encoding.Default.GetString(Encoding.UTF8.GetBytes(SourceZipFile)) + "\" ";
-                string a2 = "\"" + Encoding.Default.GetString(Encoding.UTF8.GetBytes(UnZipPath)) + "\" ";
+                string zipFileArgument = "\"" + Encoding.Default.GetString(Encoding.UTF8.GetBytes(SourceZipFile)) + "\" ";
+                string unZipPathArgument = "\"" + Encoding.Default.GetString(Encoding.UTF8.GetBytes(UnZipPath)) + "\" ";
                 // Backslashes and quotes in the password are escaped so the argument survives
                 // quoting. A null or empty password adds no argument.
-                string a3 = string.IsNullOrEmpty(Password) ? Password : "\"" + Password.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"";
-                string arguments = a1 + a2 + a3;
+                string passwordArgument = string.IsNullOrEmpty(Password) ? Password : "\"" + Password.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"";
+                string arguments = zipFileArgument + unZipPathArgument + passwordArgument;
                 ProcessStartInfo info = new ProcessStartInfo(targetExe, arguments);
                 info.CreateNoWindow = true;
                 info.WindowStyle = ProcessWindowStyle.Hidden;

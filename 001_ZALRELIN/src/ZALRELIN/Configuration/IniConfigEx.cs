@@ -128,10 +128,10 @@ namespace ZALRELIN.Configuration
             if (!bool.TryParse(Value, out v))
             {
                 v = defaultValue;
-                int v1;
-                if (int.TryParse(Value, out v1))
+                int number;
+                if (int.TryParse(Value, out number))
                 {
-                    v = v1 != 0;
+                    v = number != 0;
                 }
             }
             return v;

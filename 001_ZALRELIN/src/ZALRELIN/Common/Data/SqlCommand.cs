@@ -71,7 +71,7 @@ namespace ZALRELIN.Common.Data
 			DataTable dataTable = new DataTable();
 			// Fill loads every row into memory, so large results are held whole.
 			SqliteDataAdapter adapter = new SqliteDataAdapter(command);
-			int fileledCount = adapter.Fill(dataTable);
+			adapter.Fill(dataTable);
 			return dataTable;
 		}
 		
